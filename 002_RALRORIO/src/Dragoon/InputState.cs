@@ -1,0 +1,29 @@
+using RALRORIO.Formats;
+
+namespace RALRORIO.Dragoon
+{
+	class InputState
+	{
+		InputButtons current;
+		public InputButtons Current
+		{
+			get { return current; }
+		}
+		InputButtons previous;
+		public InputButtons Previous
+		{
+			get { return previous; }
+		}
+
+		public void Clear()
+		{
+			current = previous = InputButtons.Neutral;
+		}
+
+		public void Update(InputButtons Value)
+		{
+			previous = current;
+			current = Value;
+		}
+	}
+}

@@ -1,0 +1,12 @@
+namespace RALRORIO.Dragoon.RingSelect;
+
+internal enum SelectorState
+{
+    Unused = 0,
+
+    Inactivated,
+
+    Activated,
+
+    Completed
+}
