@@ -264,7 +264,7 @@ namespace ExponentialShadowMap
 
 						// Now draw the part using the information from the ModelMeshPart and 
 						// our override effect. 
-						GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList, part.BaseVertex, part.StartIndex, part.NumVertices, part.StartIndex, part.PrimitiveCount);
+						GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList, part.BaseVertex, 0, part.NumVertices, part.StartIndex, part.PrimitiveCount);
 					}
 
 					// Stop our current effect pass.
@@ -314,7 +314,7 @@ namespace ExponentialShadowMap
 
 						// Now draw the part using the information from the ModelMeshPart and 
 						// our override effect. 
-						GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList, part.BaseVertex, part.StartIndex, part.NumVertices, part.StartIndex, part.PrimitiveCount);
+						GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList, part.BaseVertex, 0, part.NumVertices, part.StartIndex, part.PrimitiveCount);
 					}
 
 					// Stop our current effect pass.

@@ -64,7 +64,7 @@ namespace RALRORIO
                 }
 
             for (int i = 0; i < Model.Bones.Count; i++)
-                this.Model.Bones[i].SetRotationPosition(this.poses[i].Rotation, this.poses[i].Position);
+                this.Model.Bones[i].SetRotationPosition(this.poses[this.Model.Bones[i].Index].Rotation, this.poses[this.Model.Bones[i].Index].Position);
 
             this.Model.Update(world);
         }

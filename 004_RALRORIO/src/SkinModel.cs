@@ -6,6 +6,7 @@ using RALRORIO;
 using RALRORIO.Framework;
 using RALRORIO.Sphynx;
 using RALRORIO.Sphynx.Primitives;
+using MathHelper = Microsoft.Xna.Framework.MathHelper;
 
 namespace RALRORIO
 {
@@ -48,6 +49,18 @@ namespace RALRORIO
         {
             get { return this.motion; }
             set { this.motion = value; }
+        }
+
+        /// <summary>
+        /// Shows or hides every mesh of that name.
+        /// </summary>
+        public void SetMeshVisible(string name, bool visible)
+        {
+            foreach (Mesh mesh in this.meshes)
+            {
+                if (mesh.Name == name)
+                    mesh.Visible = visible;
+            }
         }
 
         Matrix[] worldTransformations = new Matrix[SkinModel.MaxBones];

@@ -1,0 +1,4 @@
+// SkinModel.cs imports this namespace, which declares no type of its own.
+namespace RALRORIO.Sphynx.Primitives
+{
+}
