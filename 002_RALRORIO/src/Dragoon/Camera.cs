@@ -3,6 +3,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using RALRORIO.Framework;
 using RALRORIO.XModel;
+using MathHelper = Microsoft.Xna.Framework.MathHelper;
 
 namespace RALRORIO.Dragoon
 {

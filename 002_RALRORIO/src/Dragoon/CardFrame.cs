@@ -17,7 +17,7 @@ namespace RALRORIO.Dragoon
 {
     class CardFrame
     {
-        public readonly Animator Animator = new Animator();
+        public readonly global::RALRORIO.Animator Animator = new global::RALRORIO.Animator();
         private Matrix world = Matrix.Identity;
         public bool Visible;
 

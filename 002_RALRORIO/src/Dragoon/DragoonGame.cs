@@ -30,6 +30,7 @@ namespace RALRORIO.Dragoon
             this.Components.Add(new Startup(this));
             this.Components.Add(debugManager = new DebugSample.DebugManager(this));
             this.Components.Add(timeRuler = new DebugSample.TimeRuler(this));
+            InitializeDebug();
         }
 
         [Conditional("TRACE")]

@@ -58,6 +58,7 @@ namespace RALRORIO.Dragoon
 
     internal enum MotionKind : byte {
         Minimum,
+        None = Minimum,
 	Ready,                                    // T: 01
 	Confront,                                 // T: 02
 
@@ -127,6 +128,28 @@ namespace RALRORIO.Dragoon
 	Lose,                                     // T: 49
 	Draw,                                     // T: 50
         Caracole,
+        AirRepelled,
+        BackKick,
+        BackSlash,
+        ComboKick1,
+        ComboKick2,
+        ComboSlash,
+        CrouchGuardStart,
+        CrouchStart,
+        Down,
+        ForwardSlash,
+        GuardLoop,
+        GuardSlash,
+        GuardStart,
+        JumpBackward,
+        JumpForward,
+        JumpSlash,
+        JumpUp,
+        KickDamage,
+        Launched,
+        Repelled,
+        Special234,
+        Special423,
 	Maximum
     }
 
@@ -151,6 +174,7 @@ namespace RALRORIO.Dragoon
         MenuOpen,
         MenuClose,
         DragoonTheme1,
+        Slash,
         Maximum
     }
 
@@ -167,6 +191,7 @@ namespace RALRORIO.Dragoon
         Okay = 256,
         Cancel = 512,
         Dodge = 1024,
+        Neutral = None,
     }
 
     internal enum IconKind : byte {
@@ -178,6 +203,9 @@ namespace RALRORIO.Dragoon
 
     internal enum Zone : byte {
         Upper, Lower, Hide,
+        None,
+        Inside = Upper,
+        Center = Lower,
     }
 
     internal enum BrainKind
@@ -209,6 +237,9 @@ namespace RALRORIO.Dragoon
         Entry,
         Result,
         Credits = Entry,
+        Mysterious = Title,
+        BattleTheme = Entry,
+        Task1 = Theme,
         None = -1
     }
 }

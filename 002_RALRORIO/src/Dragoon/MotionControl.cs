@@ -318,6 +318,16 @@ namespace RALRORIO.Dragoon
             Enter(Code, Frame);
         }
 
+        public void Jump(MotionKind Code)
+        {
+            Jump(Code, 0);
+        }
+
+        public void Enter(MotionKind Code)
+        {
+            Enter(Code, 0);
+        }
+
         public void Enter(MotionKind Code, Int32 Frame)
         {
             ClipRepeats = 0;

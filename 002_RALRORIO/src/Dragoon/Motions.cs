@@ -36,7 +36,7 @@ namespace RALRORIO.Dragoon
 			get { return Items[(byte)Kind]; }
 		}
 		private readonly Motion[] Items =
-			new Motion[52];
+			new Motion[(byte)MotionKind.Maximum];
 
 		private static Moments BranchBoutResult(MotionKind Kind)
 		{

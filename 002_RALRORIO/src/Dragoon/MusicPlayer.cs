@@ -66,6 +66,14 @@ namespace RALRORIO.Dragoon
             }
         }
         
+        /// <summary>
+        /// 一度だけ演奏する (quick ならばすぐに切り替える)
+        /// </summary>
+        public void Play(MusicKind kind, Boolean quick)
+        {
+            Play(kind, quick, false);
+        }
+
         public void Play(MusicKind kind, Boolean quick, Boolean loop)
         {
             if ((SByte)kind < 0)

@@ -44,6 +44,10 @@ namespace Microsoft.Xna.Framework.Graphics
         {
         }
 
+        public void DrawString(SpriteFont spriteFont, System.Text.StringBuilder text, Vector2 position, Color color)
+        {
+        }
+
         public void End()
         {
         }

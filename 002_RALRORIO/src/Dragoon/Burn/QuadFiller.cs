@@ -60,7 +60,7 @@ namespace RALRORIO.Dragoon.Burn
         {
             effect.CurrentTechnique = technique;
             effect.Begin(SaveStateMode.SaveState);
-            foreach (var pass in Helper.Passes(technique))
+            foreach (var pass in RALRORIO.Framework.Helper.Passes(technique))
             {
                 pass.Begin();
                 Fill();
@@ -82,7 +82,7 @@ namespace RALRORIO.Dragoon.Burn
         public void Fill(Effect effect, float x0, float y0, float x1, float y1)
         {
             effect.Begin();
-            foreach (var pass in Helper.Passes(effect.CurrentTechnique))
+            foreach (var pass in RALRORIO.Framework.Helper.Passes(effect.CurrentTechnique))
             {
                 pass.Begin();
                 Fill(x0, y0, x1, y1);
