@@ -16,8 +16,12 @@ namespace Dragoon.Tests
         public string Printed;
         public string Unread;
 
-        public GameRun(string script)
+        public GameRun(string script, params (int Frame, Action<GameRun> Act)[] steps)
         {
+            foreach (var step in steps)
+            {
+                this.Game.Components.Add(new Step(this, step.Frame, step.Act));
+            }
             TextReader input = Console.In;
             TextWriter output = Console.Out;
             var printed = new StringWriter();
@@ -45,6 +49,30 @@ namespace Dragoon.Tests
         public static T Field<T>(object owner, string name)
         {
             return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
+        }
+
+        // Acts on the run at the start of one frame (the first frame is 1), for states no script reaches quickly.
+        sealed class Step : Microsoft.Xna.Framework.GameComponent
+        {
+            readonly GameRun run;
+            readonly Action<GameRun> act;
+            int frame;
+
+            public Step(GameRun run, int frame, Action<GameRun> act)
+                : base(run.Game)
+            {
+                this.run = run;
+                this.frame = frame;
+                this.act = act;
+            }
+
+            public override void Update(Microsoft.Xna.Framework.GameTime gameTime)
+            {
+                if (--this.frame == 0)
+                {
+                    this.act(this.run);
+                }
+            }
         }
     }
 }

@@ -24,5 +24,19 @@ namespace Dragoon.Tests
             Assert.EndsWith("cue MenuClick\n", run.Printed.Replace("\r", ""));
             Assert.Equal("x1000\n", run.Unread);
         }
+
+        [Fact]
+        public void MenuMovesItsCursorConfirmsTheChosenItemAndMayKeepTheCursor()
+        {
+            var run = new GameRun(MainMenu + "S\n\nS\n\nS\n\nW\n\nZ\nx20\n");
+            var menu = GameRun.Field<MenuDisplay>(run.Core, "menu");
+            Assert.Equal(GameMode.Demo, run.Core.GameMode);
+            Assert.Equal(MenuState.Hide, menu.State);
+            var items = new[] { new MenuDisplay.Item("A", null), new MenuDisplay.Item("B", null), new MenuDisplay.Item("C", null) };
+            menu.ShowMenuWithOldSelectedIndex(items);
+            Assert.Equal(2, GameRun.Field<int>(menu, "selectedIndex"));
+            menu.ShowMenu(items);
+            Assert.Equal(0, GameRun.Field<int>(menu, "selectedIndex"));
+        }
     }
 }

@@ -42,8 +42,7 @@ namespace RALRORIO.Dragoon
         public void Open()
         {
             this.frame = 0;
-            this.input.Player = this.settings.OwnerPlayer.Value;
-            this.input.Update();
+            ReadInput();
             this.Enabled = true;
             this.Visible = true;
         }
@@ -60,11 +59,16 @@ namespace RALRORIO.Dragoon
             base.LoadContent();
         }
 
+        void ReadInput()
+        {
+            this.input.Player = this.settings.OwnerPlayer.Value;
+            this.input.Update();
+        }
+
         public override void Update(GameTime gameTime)
         {
             this.frame++;
-            this.input.Player = this.settings.OwnerPlayer.Value;
-            this.input.Update();
+            ReadInput();
             if ((this.input.State.Current & ~this.input.State.Previous & InputButtons.Okay) != 0 && this.Click != null)
             {
                 this.Click(this, EventArgs.Empty);

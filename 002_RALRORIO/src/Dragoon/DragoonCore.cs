@@ -332,7 +332,7 @@ namespace RALRORIO.Dragoon
 
             IsFreePlaying = true;
             actors[0].MotionControl.Playable = true;
-            actors[0].MotionControl.Playable = true;
+            actors[1].MotionControl.Playable = true;
             actorSelectors.Enabled = true;
             actorSelectors.Visible = true;
             actorSelectors.Reset();
@@ -347,10 +347,10 @@ namespace RALRORIO.Dragoon
             {
                 actorSelectors.Selectors[0].Reset(
                     leftEnabled ? RALRORIO.Dragoon.RingSelect.SelectorState.Activated :
-                    RALRORIO.Dragoon.RingSelect.SelectorState.Inactivated);
+                    RALRORIO.Dragoon.RingSelect.SelectorState.Unused);
                 actorSelectors.Selectors[1].Reset(
                     rightEnabled ? RALRORIO.Dragoon.RingSelect.SelectorState.Activated :
-                    RALRORIO.Dragoon.RingSelect.SelectorState.Inactivated);
+                    RALRORIO.Dragoon.RingSelect.SelectorState.Unused);
             }
             if (leftEnabled)
             {

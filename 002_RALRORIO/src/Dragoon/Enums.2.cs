@@ -67,6 +67,7 @@ namespace RALRORIO.Dragoon
 	Dash,                                     // T: 05
 
 	GuardFromConfront,                        // T: 06
+	GuardStart = GuardFromConfront,
 
 	Guard,                                    // T: 07
 
@@ -106,8 +107,10 @@ namespace RALRORIO.Dragoon
 	Damage,                                   // T: 31
 	Tumble,                                   // T: 32
 	Flip,                                     // T: 33
+	Repelled = Flip,
 
 	GuardTreat,                               // T: 34
+	GuardLoop = GuardTreat,
 
 	Bash,                                     // T: 35
 
@@ -118,9 +121,11 @@ namespace RALRORIO.Dragoon
 	JumpCrusher,                              // T: 40
 	JumpKick,                                 // T: 41
 	JumpDamage,                               // T: 42
+	Launched = JumpDamage,
 	JumpRecover,                              // T: 43
 	Land,                                     // T: 44
 	FallFromConfront,                         // T: 45
+	Down = FallFromConfront,
 	Fall,                                     // T: 46
 	Rise,                                     // T: 47
 
@@ -136,18 +141,13 @@ namespace RALRORIO.Dragoon
         ComboSlash,
         CrouchGuardStart,
         CrouchStart,
-        Down,
         ForwardSlash,
-        GuardLoop,
         GuardSlash,
-        GuardStart,
         JumpBackward,
         JumpForward,
         JumpSlash,
         JumpUp,
         KickDamage,
-        Launched,
-        Repelled,
         Special234,
         Special423,
 	Maximum

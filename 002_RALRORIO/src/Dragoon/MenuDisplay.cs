@@ -54,10 +54,15 @@ namespace RALRORIO.Dragoon
             ShowMenuWithOldSelectedIndex(items);
         }
 
+        /// <summary>
+        /// Opening reads the input once, so a button already held (the one that opened this menu,
+        /// even from a component updated earlier in the frame) does not count as pressed.
+        /// </summary>
         public void ShowMenuWithOldSelectedIndex(params Item[] items)
         {
             if (items.Length > 0)
             {
+                ReadInput();
                 this.items = items;
                 this.selectedIndex = Math.Min(this.selectedIndex, items.Length - 1);
                 this.state = MenuState.Open;
@@ -81,10 +86,15 @@ namespace RALRORIO.Dragoon
             base.LoadContent();
         }
 
-        public override void Update(GameTime gameTime)
+        void ReadInput()
         {
             this.input.Player = this.settings.OwnerPlayer.Value;
             this.input.Update();
+        }
+
+        public override void Update(GameTime gameTime)
+        {
+            ReadInput();
             this.transit.Update();
             InputButtons pressed = this.input.State.Current & ~this.input.State.Previous;
             switch (this.state)

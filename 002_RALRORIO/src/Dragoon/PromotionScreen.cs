@@ -38,8 +38,7 @@ namespace RALRORIO.Dragoon
         public void Show()
         {
             this.selectedIndex = 0;
-            this.input.Player = this.settings.OwnerPlayer.Value;
-            this.input.Update();
+            ReadInput();
             this.Enabled = true;
             this.Visible = true;
         }
@@ -50,10 +49,15 @@ namespace RALRORIO.Dragoon
             base.LoadContent();
         }
 
-        public override void Update(GameTime gameTime)
+        void ReadInput()
         {
             this.input.Player = this.settings.OwnerPlayer.Value;
             this.input.Update();
+        }
+
+        public override void Update(GameTime gameTime)
+        {
+            ReadInput();
             InputButtons pressed = this.input.State.Current & ~this.input.State.Previous;
             if ((pressed & (InputButtons.Up | InputButtons.Down)) != 0)
             {
