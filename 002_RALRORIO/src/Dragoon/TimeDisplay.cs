@@ -44,7 +44,7 @@ namespace RALRORIO.Dragoon
             this.text2.Append('\'');
             RALRORIO.Framework.Helper.AppendCustom(this.text2, this.Timer.frames  % 60, 2, '0');
             float length2 = this.brushFont.MeasureString(this.text, scale2 * scaleFactor).X * 0.5f;
-            float length = this.brushFont.MeasureString(this.text, scale1 * scaleFactor).X * 0.5f;
+            float length = this.brushFont.MeasureString(this.text2, scale1 * scaleFactor).X * 0.5f;
             position.X -= length2 + length + 12 * scaleFactor;
             this.brushFont.DrawString(this.text, position, Color.White, scale2 * scaleFactor);
             position.X += length2 * 2;
