@@ -43,6 +43,14 @@ namespace Dragoon.Tests
         }
 
         [Fact]
+        public void VersusBackedOutAloneOpensTheMainMenu()
+        {
+            var run = new GameRun(MainMenu + "S\n\nZ\nx60\nB\nx120\n");
+            Assert.Equal(MenuState.Open, GameRun.Field<MenuDisplay>(run.Core, "menu").State);
+            Assert.Equal(GameMode.Title, run.Core.GameMode);
+        }
+
+        [Fact]
         public void DemoEndsItsFirstRound()
         {
             var run = new GameRun(MainMenu + "S\n\nS\n\nZ\nx6400\n");

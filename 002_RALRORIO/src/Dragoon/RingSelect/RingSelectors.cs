@@ -153,7 +153,7 @@ namespace RALRORIO.Dragoon.RingSelect
             {
                 foreach (var selector in this.Selectors)
                 {
-                    if (selector.State != SelectorState.Unused)
+                    if (selector.State >= SelectorState.Activated)
                     {
                         return false;
                     }
