@@ -13,6 +13,7 @@ namespace RALRORIO.Examples
     {
         readonly GraphicsDeviceManager graphics;
         readonly VectorGraphicsComponent vectorGraphics;
+        static readonly Vector3[] frame = new[] { new Vector3(-40, 0, 0), new Vector3(40, 0, 0), new Vector3(40, 90, 0), new Vector3(-40, 90, 0) };
         readonly Animator animator = new Animator();
         Animation animation;
         float time;
@@ -50,7 +51,7 @@ namespace RALRORIO.Examples
             var batch = vectorGraphics.Batch;
             batch.Begin();
             animator.Draw(batch);
-            batch.DrawClosedCurve(new[] { new Vector3(-40, 0, 0), new Vector3(40, 0, 0), new Vector3(40, 90, 0), new Vector3(-40, 90, 0) }, Color.Orange);
+            batch.DrawClosedCurve(frame, Color.Orange);
             batch.End();
             base.Draw(gameTime);
         }
