@@ -22,7 +22,7 @@ namespace RALRORIO.Sphynx
     {
         BasicEffect effect;
         VertexDeclaration declaration;
-        VertexPositionColor[] vertices = new VertexPositionColor[VectorGraphics.Chunk];
+        VertexPositionColor[] vertices = new VertexPositionColor[VectorGraphics.Chunk * 3];
         int numberVertices;
         SpriteBatch spriteBatch;
         public Texture2D IconTexture;
