@@ -1,4 +1,5 @@
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using RALRORIO.Dragoon;
 using Xunit;
 
@@ -15,6 +16,21 @@ namespace Dragoon.Tests
             var run = new GameRun(MainMenu);
             Assert.Equal(MenuState.Open, GameRun.Field<MenuDisplay>(run.Core, "menu").State);
             Assert.Contains("cue StoneSlide", run.Printed);
+        }
+
+        [Fact]
+        public void BloomOverABoundSceneTargetCombinesWithTheWholeSceneAndKeepsItsBuffers()
+        {
+            var bloom = GameRun.Field<BloomPostprocess.BloomComponent>(new GameRun(MainMenu).Core, "bloom");
+            var device = bloom.GraphicsDevice;
+            var scene = new RenderTarget2D(device, 1280, 720, 1, SurfaceFormat.Color, RenderTargetUsage.PreserveContents);
+            device.SetRenderTarget(0, scene);
+            bloom.Draw(new GameTime());
+            var buffer = GameRun.Field<RenderTarget2D>(bloom, "renderTarget1");
+            bloom.Draw(new GameTime());
+            Assert.Equal(1280, ((Texture2D)device.Textures[1]).Width);
+            Assert.Same(scene, device.GetRenderTarget(0));
+            Assert.Same(buffer, GameRun.Field<RenderTarget2D>(bloom, "renderTarget1"));
         }
 
         [Fact]

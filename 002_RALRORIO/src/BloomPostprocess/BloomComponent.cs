@@ -1,7 +1,7 @@
 /*
  * Adds a glow over a finished scene. Draw takes the scene either by resolving the back buffer into
- * resolveTarget or, when a render target is bound, by copying that target into renderTarget2. It
- * then extracts the bright parts into the quarter-size renderTarget1, blurs them horizontally into
+ * resolveTarget or, when a render target is bound, by copying that target into the full-size
+ * sceneTarget. It then extracts the bright parts into the quarter-size renderTarget1, blurs them horizontally into
  * renderTarget2 and vertically back into renderTarget1. Finally it blends the result with the
  * scene onto the target that was bound. The device-reset handler, which LoadContent also calls
  * once, builds the buffers; they are released when the device is lost and rebuilt through Resize.
@@ -60,7 +60,7 @@ namespace BloomPostprocess
         Vector2[] sampleOffsets = new Vector2[5];
 
         ResolveTexture2D resolveTarget;
-        RenderTarget2D renderTarget1, renderTarget2;
+        RenderTarget2D renderTarget1, renderTarget2, sceneTarget;
 
         #endregion
 
@@ -142,6 +142,9 @@ namespace BloomPostprocess
 
             if (renderTarget2 != null)
                 renderTarget2.Dispose();
+
+            if (sceneTarget != null)
+                sceneTarget.Dispose();
         }
 
         void CreateResolve()
@@ -162,6 +165,7 @@ namespace BloomPostprocess
 
             var p = GraphicsDevice.PresentationParameters;
             var format = p.BackBufferFormat;
+            sceneTarget = new RenderTarget2D(GraphicsDevice, width, height, 1, format, p.MultiSampleType, p.MultiSampleQuality, RenderTargetUsage.PlatformContents);
             // The bloom buffers are a quarter of the scene size in each direction, e.g. 1280 by
             // 720 gives 320 by 180, so the blur passes touch one sixteenth of the pixels.
             width /= 4;
@@ -194,6 +198,13 @@ namespace BloomPostprocess
 
             if (renderTarget2 != null)
                 renderTarget2.Dispose();
+
+            if (sceneTarget != null)
+                sceneTarget.Dispose();
+
+            GraphicsDevice.DeviceLost -= GraphicsDevice_DeviceLost;
+            GraphicsDevice.DeviceReset -= GraphicsDevice_DeviceReset;
+            spriteBatch.Dispose();
         }
 
 
@@ -203,7 +214,7 @@ namespace BloomPostprocess
         #region Draw
         void Resize(int width, int height)
         {
-            if (renderTarget1 == null || width != renderTarget1.Width || height != renderTarget1.Height ||
+            if (sceneTarget == null || width != sceneTarget.Width || height != sceneTarget.Height ||
                 renderTarget1.MultiSampleType != GraphicsDevice.PresentationParameters.MultiSampleType ||
                 renderTarget1.MultiSampleQuality != GraphicsDevice.PresentationParameters.MultiSampleQuality)
             {
@@ -238,10 +249,10 @@ namespace BloomPostprocess
             }
             else {
                 // The scene target is unbound so its texture can be read, and it is copied into
-                // renderTarget2 before being bound again for the final combine.
+                // sceneTarget before being bound again for the final combine.
                 GraphicsDevice.SetRenderTarget(0, null);
                 Resize(renderTarget.Width, renderTarget.Height);
-                texture = DrawFullscreenQuad(renderTarget.GetTexture(), renderTarget2, copyEffect, IntermediateBuffer.PreBloom);
+                texture = DrawFullscreenQuad(renderTarget.GetTexture(), sceneTarget, copyEffect, IntermediateBuffer.PreBloom);
                 GraphicsDevice.SetRenderTarget(0, renderTarget);
             }
 
@@ -320,8 +331,9 @@ namespace BloomPostprocess
                                 Effect effect, IntermediateBuffer currentBuffer)
         {
             // SpriteBlendMode.None writes the effect's output over the target without blending it
-            // with the earlier contents.
-            spriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Deferred, SaveStateMode.None);
+            // with the earlier contents. Immediate mode sets the batch's own shaders at Begin, so
+            // the effect begun after it is the one the sprite is drawn with.
+            spriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Immediate, SaveStateMode.None);
 
             // Begin the custom effect, if it is currently enabled. If the user has selected one of the
             // intermediate buffers for debugging, it needs to be drawn without any effect applied.

@@ -57,6 +57,14 @@ namespace RALRORIO.Dragoon
 
         void GraphicsDevice_DeviceReset(object sender, EventArgs e)
         {
+            if (vb != null)
+            {
+                vb.Dispose();
+                vbBack.Dispose();
+                vbTexCoord.Dispose();
+                ib.Dispose();
+            }
+
             vb = new DynamicVertexBuffer(GraphicsDevice, typeof(Vertex), vertices.Length, BufferUsage.WriteOnly);
             vbBack = new DynamicVertexBuffer(GraphicsDevice, typeof(Vertex), vertices.Length, BufferUsage.WriteOnly);
 

@@ -71,6 +71,7 @@ namespace RALRORIO.Dragoon
             {
                 var bone = animator.BodyParts[(BodyPart)i];
                 var body = bodies[i];
+                body.Intersection = false;
                 if(bone != null)
                 {
                     var index = bone.Index;
@@ -114,7 +115,6 @@ namespace RALRORIO.Dragoon
             }
             else
             {
-                offense.Intersection = defense.Intersection = false;
                 return 0;
             }
         }

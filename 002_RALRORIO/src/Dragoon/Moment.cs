@@ -123,6 +123,7 @@ namespace RALRORIO.Dragoon {
 
 		public OffenseMoment(Single value, Zone zone) {
 			this.value = value;
+			this.knockBack = 1.0f;
 			this.zone = zone;
 			this.sound = SoundKind.None;
 			this.parts = BodyParts.All;

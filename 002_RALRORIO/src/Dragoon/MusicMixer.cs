@@ -112,6 +112,11 @@ namespace RALRORIO.Dragoon
                 instance.IsLooped = true;
             }
 
+            if (this.nextInstance != null)
+            {
+                this.nextInstance.Dispose();
+            }
+
             this.nextInstance = instance;
             this.transit.Velocity = -Speed;
         }
@@ -121,6 +126,11 @@ namespace RALRORIO.Dragoon
             if (loop && instance != null)
             {
                 instance.IsLooped = true;
+            }
+
+            if (this.nextInstance != null)
+            {
+                this.nextInstance.Dispose();
             }
 
             this.nextInstance = instance;

@@ -64,7 +64,8 @@ namespace RALRORIO.Dragoon
         {
             if (Kind == SoundKind.None)
             {
-                this.musicCue.Stop(AudioStopOptions.AsAuthored);
+                if (this.musicCue != null)
+                    this.musicCue.Stop(AudioStopOptions.AsAuthored);
                 return null;
             }
             else
@@ -72,6 +73,8 @@ namespace RALRORIO.Dragoon
                 var name = EnumStrings<SoundKind>.Instance[(Int32)Kind];
                 var cue = this.soundBank.GetCue(name);
 
+                if (this.musicCue != null)
+                    this.musicCue.Stop(AudioStopOptions.AsAuthored);
                 this.musicCue = cue;
                 this.musicCue.Play();
                 return cue;

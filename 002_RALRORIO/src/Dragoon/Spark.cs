@@ -8,7 +8,7 @@ namespace RALRORIO.Dragoon
 {
     class Spark : SparkBase
     {
-        const SetDataOptions Options = SetDataOptions.NoOverwrite;
+        const SetDataOptions Options = SetDataOptions.Discard;
 
         readonly int[] remapIndices = new int[8192];
 
@@ -38,6 +38,13 @@ namespace RALRORIO.Dragoon
 
         void GraphicsDevice_DeviceReset(object sender, EventArgs e)
         {
+            if (vb != null)
+            {
+                vb.Dispose();
+                vbBack.Dispose();
+                ib.Dispose();
+            }
+
             vb = new DynamicVertexBuffer(GraphicsDevice, typeof(Vertex), vertices.Length, BufferUsage.WriteOnly);
             vbBack = new DynamicVertexBuffer(GraphicsDevice, typeof(Vertex), vertices.Length, BufferUsage.WriteOnly);
 
@@ -97,7 +104,7 @@ namespace RALRORIO.Dragoon
 
                 effect.CurrentTechnique.Passes[0].Begin();
 
-                GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.LineList, 0, 0, numberStrokes * 4, 0, numberStrokes * 6);
+                GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.LineList, 0, 0, numberStrokes * 4, 0, numberStrokes * 3);
 
                 effect.CurrentTechnique.Passes[0].End();
 

@@ -110,7 +110,7 @@ namespace RALRORIO.Dragoon
 
         public override void Draw(GameTime gameTime)
         {
-            this.spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+            this.spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None);
             Viewport viewport = this.GraphicsDevice.Viewport;
             Vector2 viewportSize = new Vector2(viewport.Width, viewport.Height);
             this.viewportSizeParameter.SetValue(viewportSize);

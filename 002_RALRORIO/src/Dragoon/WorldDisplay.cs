@@ -274,7 +274,7 @@ namespace RALRORIO.Dragoon
                 var ratio = new short[256];
                 for (int i = 0; i < ratio.Length; i++)
                 {
-                    ratio[i] = (short)(1 - Math.Exp(-(double)i / 255 * 3) * 65535);
+                    ratio[i] = (short)(ushort)((1 - Math.Exp(-(double)i / 255 * 3)) * 65535);
                 }
                 gamma.SetRed(ratio);
                 gamma.SetGreen(ratio);

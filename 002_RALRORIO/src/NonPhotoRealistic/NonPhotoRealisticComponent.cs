@@ -53,6 +53,7 @@ namespace NonPhotoRealistic
         {
             spriteBatch = new SpriteBatch(GraphicsDevice);
             postprocessEffect = Game.Content.Load<Effect>("ShiningEdge/PostprocessEffect");
+            sketchTexture = Game.Content.Load<Texture2D>("ShiningEdge/SketchTexture");
             // Both targets take the back buffer's size, format and multisampling as they are at
             // load time.
             var pp = GraphicsDevice.PresentationParameters;
@@ -138,11 +139,10 @@ namespace NonPhotoRealistic
             }
             postprocessEffect.CurrentTechnique = postprocessEffect.Techniques[techniqueName];
 
-            // Deferred sorting holds the sprite until spriteBatch.End, which runs while the effect
-            // pass is still begun, so the full-screen copy goes through the shader. That is why
-            // End comes before the pass and the effect are ended. Blend mode None makes the copy
-            // replace the back buffer.
-            spriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Deferred, SaveStateMode.None);
+            // Immediate sorting sets the batch's own shaders at Begin, so the effect pass begun
+            // after it is the one the full-screen copy goes through; End still comes before the
+            // pass and the effect are ended. Blend mode None makes the copy replace the back buffer.
+            spriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Immediate, SaveStateMode.None);
             postprocessEffect.Begin();
             postprocessEffect.CurrentTechnique.Passes[0].Begin();
 

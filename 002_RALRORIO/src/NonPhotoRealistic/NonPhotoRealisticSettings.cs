@@ -1,7 +1,7 @@
 /*
  * The looks NonPhotoRealisticComponent can draw: edge outlines, a sketch overlay, or both. The
- * component picks one by SettingsIndex (4, ShiningEdge, during each round intro). No sketch
- * texture is loaded, so no preset turns the sketch on.
+ * component picks one by SettingsIndex (4, ShiningEdge, during each round intro). No preset
+ * turns the sketch on.
  */
 namespace NonPhotoRealistic
 {

@@ -152,6 +152,13 @@ namespace RALRORIO.VolumetricSmoke
         /// <param name="e"></param>
         private void graphicsDevice_DeviceReset(object sender, EventArgs e)
         {
+            if (ib != null)
+            {
+                ib.Dispose();
+                vb.Dispose();
+                vbTexcoords.Dispose();
+            }
+
             ib = new IndexBuffer(graphicsDevice, typeof(Int32), indices.Length, BufferUsage.WriteOnly);
 
             //  буферизация по вершинам вместо квадратов, 4 вштуки обычно выделена

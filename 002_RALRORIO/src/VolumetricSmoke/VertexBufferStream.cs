@@ -40,7 +40,7 @@ namespace RALRORIO.VolumetricSmoke
                 offsetVertex,
                 elementCount,
                 typeSize,
-                SetDataOptions.NoOverwrite);
+                offsetInBytes == 0 ? SetDataOptions.Discard : SetDataOptions.NoOverwrite);
 
             Buffer.GraphicsDevice.DrawIndexedPrimitives(
                 primitiveType,

@@ -15,7 +15,7 @@ namespace Microsoft.Xna.Framework.Graphics
 
     public enum BufferUsage { WriteOnly }
 
-    public enum SetDataOptions { None, NoOverwrite }
+    public enum SetDataOptions { None, Discard, NoOverwrite }
 
     public enum PrimitiveType { PointList, LineList, TriangleList, TriangleStrip }
 
@@ -24,7 +24,7 @@ namespace Microsoft.Xna.Framework.Graphics
 
     public enum SpriteBlendMode { None, AlphaBlend, Additive }
 
-    public enum SpriteSortMode { Deferred, Texture }
+    public enum SpriteSortMode { Deferred, Immediate, Texture }
 
     public enum SaveStateMode { None, SaveState }
 

@@ -31,6 +31,13 @@ namespace RALRORIO.Dragoon.Burn
             blur = new Blur(GraphicsDevice, Game.Content);
             base.LoadContent();
         }
+
+        protected override void UnloadContent()
+        {
+            burn.Dispose();
+            blur.Dispose();
+            base.UnloadContent();
+        }
         #endregion
 
         #region Активность компонента

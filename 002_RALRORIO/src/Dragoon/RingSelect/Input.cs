@@ -20,7 +20,7 @@ namespace RALRORIO.Dragoon.RingSelect
             this.current = GamePad.GetState(PlayerIndex);
 
             this.previousKeyboardState = this.currentKeyboardState;
-            this.currentKeyboardState = Keyboard.GetState();
+            this.currentKeyboardState = Keyboard.GetState(PlayerIndex);
         }
 
         public bool IsPress(Buttons button)
