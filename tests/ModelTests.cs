@@ -76,6 +76,33 @@ namespace Dragoon.Tests
         }
 
         [Fact]
+        public void SavedModelLoadsBackWithItsMaterialsFaceMaterialsAndTrackBones()
+        {
+            Document document = LoadDocument();
+            Material skin = document.Materials[0];
+            skin.Normal = "SkinNormal";
+            document.Materials[0] = skin;
+            string fileName = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            document.Save(fileName);
+            Document saved = new Document(fileName);
+            File.Delete(fileName);
+
+            Assert.Equal("SkinNormal", saved.Materials[0].Normal);
+            Near.Equal(new Vector3(0.5f, 0.5f, 0.5f), saved.Materials[1].DiffuseColor);
+            Assert.Equal(1, saved.Meshes[0].Faces[1].Material);
+            Assert.Equal("Arm", saved.Animations["Raise"].AnimationKeys[0].Bone);
+        }
+
+        [Fact]
+        public void ModelWithoutBonesDraws()
+        {
+            SkinModel model = LoadModel();
+            model.Bones = null;
+            model.Draw();
+            model.Draw(model.Effects[0]);
+        }
+
+        [Fact]
         public void OneKeyTrackHoldsItsPoseOverTheClipDuration()
         {
             Animation hold = LoadDocument().Animations["Hold"];

@@ -40,6 +40,9 @@ namespace RALRORIO
 
         public void Update(Matrix world)
         {
+            if (this.Model == null)
+                return;
+
             for (int i = 0; i < this.Model.Bones.Count; i++)
             {
                 this.poses[i].Position = zero;

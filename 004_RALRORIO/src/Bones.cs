@@ -186,6 +186,9 @@ namespace RALRORIO
 			{
 				Bone b;
 
+				if ( Dictionary == null )
+					Dictionary = traversalBones.ToDictionary( bone => bone.Name );
+
 				// Returns null instead of throwing when no bone has that name.
 				return Dictionary.TryGetValue( name, out b ) ? b : null;
 			}

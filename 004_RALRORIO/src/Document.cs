@@ -462,8 +462,12 @@ namespace RALRORIO
 
 				Helper.Write( _material, "Name", material.Name );
 				Helper.Write( _material, "Texture", material.Texture );
-				Helper.Write( _material, "Bump", material.Texture );
+				Helper.Write( _material, "Normal", material.Normal );
 				Helper.Write( _material, "Opacity", material.Opacity );
+				Helper.Write( _material, "DiffuseColor", material.DiffuseColor );
+				Helper.Write( _material, "EmissiveColor", material.EmissiveColor );
+				Helper.Write( _material, "SpecularColor", material.SpecularColor );
+				Helper.Write( _material, "SpecularPower", material.SpecularPower );
 			}
 		}
 
@@ -501,6 +505,7 @@ namespace RALRORIO
 		void WriteFace( XmlElement _faces, Face face )
 		{
 			var _face = Helper.AppendChild( _faces, "Face" );
+			Helper.Write( _face, "Material", face.Material );
 
 			for ( int i = 0; i < face.Vertices.Count; i++ )
 			{
@@ -564,6 +569,7 @@ namespace RALRORIO
 		void WriteAnimationKeys( XmlElement _animation, AnimationKeys keys )
 		{
 			var _animationKeys = Helper.AppendChild( _animation, "Keys" );
+			Helper.Write( _animationKeys, "Bone", keys.Bone );
 			// Weight is written once per track, ahead of that track's keys.
 			Helper.Write( _animationKeys, "Weight", keys.Weight );
 

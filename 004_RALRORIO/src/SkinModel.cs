@@ -104,7 +104,7 @@ namespace RALRORIO
             renderState.AlphaFunction = CompareFunction.Greater;
             renderState.CullMode = CullMode.CullCounterClockwiseFace;
             
-            if (Effects != null)
+            if (Effects != null && bones != null)
             {
                 foreach (SkinEffect effect in Effects)
                 {
@@ -151,7 +151,8 @@ namespace RALRORIO
             var graphicsDevice = this.graphicsDevice;
             var renderState = graphicsDevice.RenderState;
 
-            effect.BonesAsDualQuaternion = bones.SkinTransformsAsDualQuaternion;
+            if (bones != null)
+                effect.BonesAsDualQuaternion = bones.SkinTransformsAsDualQuaternion;
 
             graphicsDevice.VertexDeclaration = declaration;
 
