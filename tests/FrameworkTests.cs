@@ -51,6 +51,13 @@ namespace Dragoon.Tests
             Near.Equal(Matrix.CreateFromQuaternion(rotation) * Matrix.CreateTranslation(position), result);
         }
 
+        [Fact]
+        public void RotationBetweenOppositeDirectionsTurnsOneIntoTheOther()
+        {
+            Quaternion rotation = QuaternionHelper.CreateFromDirectionToDirection(Vector3.Up, -Vector3.Up);
+            Near.Equal(-Vector3.Up, Vector3.Transform(Vector3.Up, Matrix.CreateFromQuaternion(rotation)));
+        }
+
         static AnimationKeys Track()
         {
             var keys = new AnimationKeys();

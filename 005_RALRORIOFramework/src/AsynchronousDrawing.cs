@@ -34,6 +34,7 @@ namespace RALRORIO.Framework
                 IsDisposed = true;
                 Interlocked.Increment(ref isRequestedToDispose);
                 e.WaitOne();
+                e.Close();
             }
         }
 

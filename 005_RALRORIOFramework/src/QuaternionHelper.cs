@@ -92,7 +92,7 @@ namespace RALRORIO.Framework
             Quaternion result;
             if (weight < 0.0001f)
             {
-                result = new Quaternion(-from.Z, from.Y, from.X, 0f);
+                result = Math.Abs(from.X) > Math.Abs(from.Z) ? new Quaternion(-from.Y, from.X, 0f, 0f) : new Quaternion(0f, -from.Z, from.Y, 0f);
             }
             else
             {
