@@ -42,6 +42,7 @@ namespace RALRORIO.Sphynx
         {
             declaration.Dispose();
             effect.Dispose();
+            spriteBatch.Dispose();
         }
         public void Begin()
         {
