@@ -404,7 +404,7 @@ namespace ExponentialShadowMap
 		/// </summary>
 		public void Setup(Effect effect)
 		{
-			effect.Parameters["ShadowTexture"].SetValue(shadow.GetTexture());
+			effect.Parameters["ShadowTexture"].SetValue((settings.EsmMode && settings.FilterEnabled ? filter : shadow).GetTexture());
 
 			SetupEffectLight(effect, lightViewProjection, shadowTransform);
 			SetupEffectShadow(effect, settings.WorldViewProjection);
