@@ -1,10 +1,11 @@
 /*
  * Adds a glow over a finished scene. Draw takes the scene either by resolving the back buffer into
  * resolveTarget or, when a render target is bound, by copying that target into the full-size
- * sceneTarget. It then extracts the bright parts into the quarter-size renderTarget1, blurs them horizontally into
- * renderTarget2 and vertically back into renderTarget1. Finally it blends the result with the
- * scene onto the target that was bound. The device-reset handler, which LoadContent also calls
- * once, builds the buffers; they are released when the device is lost and rebuilt through Resize.
+ * sceneTarget. It then extracts the bright parts into the quarter-size renderTarget1, blurs them
+ * horizontally into renderTarget2 and vertically back into renderTarget1. Finally it blends the
+ * result with the scene onto the target that was bound. The device-reset handler, which
+ * LoadContent also calls once, builds the buffers; they are released when the device is lost and
+ * rebuilt through Resize.
  */
 using System;
 using Microsoft.Xna.Framework;
