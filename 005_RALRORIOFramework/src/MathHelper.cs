@@ -19,7 +19,7 @@ namespace RALRORIO.Framework
 
         public static float Rsqrt(float x)
         {
-            return (float)(1 / Sqrt(x));
+            return 1 / Sqrt(x);
         }
 
         public static float Rcp(float x)
