@@ -19,13 +19,13 @@ namespace RALRORIO.Framework
             float c2 = c + c;
             float d2 = d + d;
 
-            float ab = b * b2;
+            float bb = b * b2;
             float cc = c * c2;
             float dd = d * d2;
 
-            float ac = a * b2;
-            float ad = a * c2;
-            float aa = a * d2;
+            float ab = a * b2;
+            float ac = a * c2;
+            float ad = a * d2;
 
             float bc = b * c2;
             float bd = b * d2;
@@ -38,16 +38,16 @@ namespace RALRORIO.Framework
 
             result = new Matrix();
             result.M11 = n - cc - dd;
-            result.M12 = bc + aa;
-            result.M13 = bd - ad;
+            result.M12 = bc + ad;
+            result.M13 = bd - ac;
 
-            result.M21 = bc - aa;
-            result.M22 = n - ab - dd;
-            result.M23 = cd + ac;
+            result.M21 = bc - ad;
+            result.M22 = n - bb - dd;
+            result.M23 = cd + ab;
 
-            result.M31 = bd + ad;
-            result.M32 = cd - ac;
-            result.M33 = n - ab - cc;
+            result.M31 = bd + ac;
+            result.M32 = cd - ab;
+            result.M33 = n - bb - cc;
 
             result.M41 = -q0 * b2 + a2 * q1 - q2 * d2 + c2 * q3;
             result.M42 = -q0 * c2 + q1 * d2 - b2 * q3 + a2 * q2;
