@@ -85,9 +85,9 @@ namespace RALRORIO.Framework
 
         public static Quaternion CreateFromDirectionToDirection(Vector3 from, Vector3 to)
         {
-            float fromToDiv2;
-            Vector3.Dot(ref from, ref to, out fromToDiv2);
-            float weight = MathHelper.Sqrt(from.LengthSquared() * to.LengthSquared()) + fromToDiv2;
+            float dot;
+            Vector3.Dot(ref from, ref to, out dot);
+            float weight = MathHelper.Sqrt(from.LengthSquared() * to.LengthSquared()) + dot;
 
             Quaternion result;
             if (weight < 0.0001f)
