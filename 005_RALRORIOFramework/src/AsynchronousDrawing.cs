@@ -11,13 +11,13 @@ namespace RALRORIO.Framework
         readonly GameServiceContainer Services;
 
         volatile int isRequestedToDispose;
-        bool IsDisposed;
+        bool isDisposed;
 
         public bool IsRequestedToDispose { get { return isRequestedToDispose != 0; } }
 
         protected ContentManager Content { get; set; }
 
-        readonly ManualResetEvent e = new ManualResetEvent(false);
+        readonly ManualResetEvent threadFinished = new ManualResetEvent(false);
         
         public AsynchronousDrawing(Game game)
         {
@@ -29,12 +29,12 @@ namespace RALRORIO.Framework
 
         public void Dispose()
         {
-            if (!IsDisposed)
+            if (!isDisposed)
             {
-                IsDisposed = true;
+                isDisposed = true;
                 Interlocked.Increment(ref isRequestedToDispose);
-                e.WaitOne();
-                e.Close();
+                threadFinished.WaitOne();
+                threadFinished.Close();
             }
         }
 
@@ -60,7 +60,7 @@ namespace RALRORIO.Framework
 
             if (Content != null)
                 Content.Unload();
-            e.Set();
+            threadFinished.Set();
         }
     }
 }
