@@ -18,10 +18,10 @@ namespace RALRORIO.Framework
             AddValue(value, 0, ' ');
         }
 
-        public Int32Text(int value, int numbderDigits, char padding)
+        public Int32Text(int value, int numberDigits, char padding)
         {
             index = 0;
-            AddValue(value, numbderDigits, padding);
+            AddValue(value, numberDigits, padding);
         }
 
         void AddValue(int value, int numberDigits, char padding)
