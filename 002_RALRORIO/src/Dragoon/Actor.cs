@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
 using RALRORIO;
-using RALRORIO.Formats;
 using RALRORIO.XModel;
 
 namespace RALRORIO.Dragoon

@@ -2,7 +2,6 @@ using System;
 using Microsoft.Xna.Framework;
 using RALRORIO;
 using RALRORIO.Framework;
-using RALRORIO.Imaging.Scripting;
 using RALRORIO.XModel;
 using Math = System.Math;
 

@@ -7,7 +7,6 @@ using System;
 using Microsoft.Xna.Framework;
 using RALRORIO.XModel;
 using RALRORIO;
-using Fx;
 using Device = Microsoft.Xna.Framework.Graphics.GraphicsDevice;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;

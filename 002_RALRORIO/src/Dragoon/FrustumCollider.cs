@@ -10,7 +10,6 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using RALRORIO.XModel;
 using RALRORIO;
-using Fx;
 using Device = Microsoft.Xna.Framework.Graphics.GraphicsDevice;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;

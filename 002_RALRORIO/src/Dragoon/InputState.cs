@@ -1,5 +1,3 @@
-using RALRORIO.Formats;
-
 namespace RALRORIO.Dragoon
 {
 	class InputState

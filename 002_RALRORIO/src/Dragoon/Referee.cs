@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using RALRORIO.Framework;
-using RALRORIO.Utilities;
 
 namespace RALRORIO.Dragoon
 {

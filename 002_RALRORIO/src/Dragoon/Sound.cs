@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
-using RALRORIO.Xna;
 
 namespace RALRORIO.Dragoon
 {
