@@ -56,7 +56,7 @@ namespace RALRORIO.VolumetricSmoke
         public Matrix World = Matrix.Identity;
 
         public Matrix View = Matrix.Identity;
-        public Matrix Proejction = Matrix.Identity;
+        public Matrix Projection = Matrix.Identity;
 
         #endregion
 
@@ -224,10 +224,10 @@ namespace RALRORIO.VolumetricSmoke
         /// <summary>
         /// Нарисовать
         /// </summary>
-        /// <param name="Position"></param>
-        /// <param name="Scale"></param>
-        /// <param name="Opaque"></param>
-        public void Draw(Vector3 Position, float Scale, float Opaque)
+        /// <param name="position"></param>
+        /// <param name="scale"></param>
+        /// <param name="opaque"></param>
+        public void Draw(Vector3 position, float scale, float opaque)
         {
             //  сбрасываемся, если вдруг массив переполнился
             if (primitives >= MaximumPrimitives)
@@ -235,9 +235,9 @@ namespace RALRORIO.VolumetricSmoke
 
             int i = primitives*VerticesPerPrimitive;
             // left top
-            vertices[i].Center = Position;
-            vertices[i].Scale = Scale;
-            vertices[i].Opaque = Opaque;
+            vertices[i].Center = position;
+            vertices[i].Scale = scale;
+            vertices[i].Opaque = opaque;
             // set remaining vertices with same defaults
             vertices[i + 1] = vertices[i + 2] = vertices[i + 3] = vertices[i];
 
@@ -259,7 +259,7 @@ namespace RALRORIO.VolumetricSmoke
                 Matrix customBillboardMatrix =  Matrix.Multiply(World, View);
                 Matrix transform = Matrix.Invert(customBillboardMatrix);
                 effect.Parameters["Transform"].SetValue(transform);
-                effect.Parameters["WorldViewProjection"].SetValue(customBillboardMatrix*Proejction);
+                effect.Parameters["WorldViewProjection"].SetValue(customBillboardMatrix*Projection);
 
                 // сброс эффекта и замещающего состояния
                 effect.Begin();
@@ -271,7 +271,7 @@ namespace RALRORIO.VolumetricSmoke
                 //  установить буфер индексов
                 graphicsDevice.Indices = ib;
                 // отрисовать массив квадратов - billboard
-                vb.DrawIndexedPrimitives(0, PrimitiveType.TriangleStrip, vertices, 0, primitives*4, 0, (primitives*6) - 2);
+                vb.DrawIndexedPrimitives(0, PrimitiveType.TriangleStrip, vertices, 0, primitives*VerticesPerPrimitive, 0, (primitives*IndicesPerPrimitive) - 2);
 
                 pass.End();
                 effect.End();

@@ -115,7 +115,7 @@ namespace RALRORIO.VolumetricSmoke
             // обновить состояние
             billboardBatch.World = World;
             billboardBatch.View = View;
-            billboardBatch.Proejction = Projection;
+            billboardBatch.Projection = Projection;
 
             // нарисовать все частицы
             billboardBatch.Begin();

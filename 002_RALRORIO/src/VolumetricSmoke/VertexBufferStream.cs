@@ -67,20 +67,20 @@ namespace RALRORIO.VolumetricSmoke
     /// </summary>
     internal class DynamicVertexBufferChain : IDisposable
     {
-        private List<DynamicVertexBuffer> Chain;
+        private List<DynamicVertexBuffer> chain;
         private int currentIndex;
 
         public DynamicVertexBufferChain(int numberBuffers, GraphicsDevice graphicsDevice, Type vertexType,
             int elementCount, BufferUsage usage)
         {
-            this.Chain = new List<DynamicVertexBuffer>(numberBuffers);
+            this.chain = new List<DynamicVertexBuffer>(numberBuffers);
             for (int i = 0; i < numberBuffers; i++)
-                Chain.Add(new DynamicVertexBuffer(graphicsDevice, vertexType, elementCount, usage));
+                chain.Add(new DynamicVertexBuffer(graphicsDevice, vertexType, elementCount, usage));
         }
 
         public DynamicVertexBuffer Current
         {
-            get { return Chain[currentIndex]; }
+            get { return chain[currentIndex]; }
         }
 
         /// <summary>
@@ -88,13 +88,13 @@ namespace RALRORIO.VolumetricSmoke
         /// </summary>
         public void Swap()
         {
-            if (++currentIndex >= Chain.Count) currentIndex = 0;
+            if (++currentIndex >= chain.Count) currentIndex = 0;
         }
 
         public void Dispose()
         {
-            for (int i = 0; i < Chain.Count; i++)
-                Chain[i].Dispose();
+            for (int i = 0; i < chain.Count; i++)
+                chain[i].Dispose();
         }
     }
 }
