@@ -99,13 +99,13 @@ namespace NonPhotoRealistic
         
         public void ApplyPostprocess()
         {
-            var Parameters = postprocessEffect.Parameters;
+            var parameters = postprocessEffect.Parameters;
             if (Settings.EnableSketch)
             {
-                Parameters["SketchThreshold"].SetValue(Settings.SketchThreshold);
-                Parameters["SketchBrightness"].SetValue(Settings.SketchBrightness);
-                Parameters["SketchJitter"].SetValue(sketchJitter);
-                Parameters["SketchTexture"].SetValue(sketchTexture);
+                parameters["SketchThreshold"].SetValue(Settings.SketchThreshold);
+                parameters["SketchBrightness"].SetValue(Settings.SketchBrightness);
+                parameters["SketchJitter"].SetValue(sketchJitter);
+                parameters["SketchTexture"].SetValue(sketchTexture);
             }
 
             string techniqueName;
@@ -119,10 +119,10 @@ namespace NonPhotoRealistic
                 // it.
                 var normalDepthTexture = normalDepthRenderTarget.GetTexture();
 
-                Parameters["EdgeWidth"].SetValue(Settings.EdgeWidth);
-                Parameters["EdgeIntensity"].SetValue(Settings.EdgeIntensity);
-                Parameters["ScreenResolution"].SetValue(screenResolution);
-                Parameters["NormalDepthTexture"].SetValue(normalDepthTexture);
+                parameters["EdgeWidth"].SetValue(Settings.EdgeWidth);
+                parameters["EdgeIntensity"].SetValue(Settings.EdgeIntensity);
+                parameters["ScreenResolution"].SetValue(screenResolution);
+                parameters["NormalDepthTexture"].SetValue(normalDepthTexture);
 
                 if (Settings.EnableSketch)
                 {
