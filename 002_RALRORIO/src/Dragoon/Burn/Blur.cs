@@ -81,7 +81,7 @@ namespace RALRORIO.Dragoon.Burn
         /// <param name="color">色</param>
         public void Clear(Color color)
         {
-            var currentTarget = this.graphicsDevice.GetRenderTarget(0);
+            var boundTarget = this.graphicsDevice.GetRenderTarget(0);
 
             this.graphicsDevice.SetRenderTarget(0, this.currentTarget);
             this.graphicsDevice.Clear(color);
@@ -89,7 +89,7 @@ namespace RALRORIO.Dragoon.Burn
             this.graphicsDevice.SetRenderTarget(0, this.previousTarget);
             this.graphicsDevice.Clear(color);
 
-            this.graphicsDevice.SetRenderTarget(0, (RenderTarget2D)currentTarget);
+            this.graphicsDevice.SetRenderTarget(0, (RenderTarget2D)boundTarget);
         }
 
         /// <summary>
@@ -99,7 +99,7 @@ namespace RALRORIO.Dragoon.Burn
         {
             projection.SetValue(Matrix.Identity);
 
-            var currentTarget = this.graphicsDevice.GetRenderTarget(0);
+            var boundTarget = this.graphicsDevice.GetRenderTarget(0);
 
             this.graphicsDevice.SetRenderTarget(0, this.currentTarget);
 
@@ -111,7 +111,7 @@ namespace RALRORIO.Dragoon.Burn
 
             this.quad.Fill(this.effect, this.blur);
 
-            this.graphicsDevice.SetRenderTarget(0, (RenderTarget2D)currentTarget);
+            this.graphicsDevice.SetRenderTarget(0, (RenderTarget2D)boundTarget);
 
             SwapTarget();
         }
