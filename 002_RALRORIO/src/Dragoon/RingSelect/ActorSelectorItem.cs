@@ -68,24 +68,24 @@ namespace RALRORIO.Dragoon.RingSelect
             actor.Animator.World = this.World;
             actor.Animator.Update(0, this.World);
 
-            foreach (var effectm in actor.Animator.Model.Effects)
+            foreach (var effect in actor.Animator.Model.Effects)
             {
-                effectm.Parameters["FogEnabled"].SetValue(true);
-                effectm.View = View;
-                effectm.Projection = Projection;
+                effect.Parameters["FogEnabled"].SetValue(true);
+                effect.View = View;
+                effect.Projection = Projection;
             }
 
-            var viewBackup = Owner.GraphicsDevice.Viewport;
-            var viewBackup2 = viewBackup;
-            viewBackup.X = selectorIndex * (viewBackup.Width / 2);
-            viewBackup.Width /= 2;
-            Owner.GraphicsDevice.Viewport = viewBackup;
+            var viewport = Owner.GraphicsDevice.Viewport;
+            var viewportBackup = viewport;
+            viewport.X = selectorIndex * (viewport.Width / 2);
+            viewport.Width /= 2;
+            Owner.GraphicsDevice.Viewport = viewport;
             
             actor.Animator.Draw();
 
             actor.Animator.World = worldBackup;
 
-            Owner.GraphicsDevice.Viewport = viewBackup2;
+            Owner.GraphicsDevice.Viewport = viewportBackup;
 
             actor.Animator.Layout.VisualWorld = Matrix.Identity;
         }

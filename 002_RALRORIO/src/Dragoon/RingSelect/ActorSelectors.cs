@@ -17,9 +17,9 @@ namespace RALRORIO.Dragoon.RingSelect
             this.ribbonDisplay = ribbonScreen;
 			this.worldDisplay = worldDisplay;
 
-            foreach (var i in selectors)
+            foreach (var selector in selectors)
             {
-                i.SelectedItemChanged += selector_SelectedItemChanged;
+                selector.SelectedItemChanged += selector_SelectedItemChanged;
             }
         }
 
@@ -155,7 +155,7 @@ namespace RALRORIO.Dragoon.RingSelect
                     value += 2;
                 }
 
-                return (GameMode)(Byte)value;
+                return (GameMode)value;
             }
         }
     }
