@@ -48,14 +48,14 @@ namespace RALRORIO
             Rectangle titleSafeArea = viewport.TitleSafeArea;
             // The anchor sits 64 pixels left of and below the title-safe top-right corner. The
             // pendulum is drawn 64 pixels higher, and the other sprites at the anchor.
-            Vector2 position = new Vector2((float)(titleSafeArea.Right - 64), (float)(titleSafeArea.Top + 64));
+            Vector2 position = new Vector2(titleSafeArea.Right - 64, titleSafeArea.Top + 64);
             GraphicsDevice.Clear(Color.Black);
             spriteBatch.Begin(SpriteBlendMode.Additive);
             var now = DateTime.Now;
             float elapsedTime = now.Second + now.Millisecond * 1e-3f;
             // t runs from 0 to 59.999 within each minute. sin(tπ)·π/4 swings ±45° with a 2-second
             // period, and at the wrap sin(60π) and sin(0) are both 0, so the swing does not jump.
-            float rotation = (float)(Math.Sin((double)elapsedTime * Math.PI) * Math.PI / 4.0);
+            float rotation = (float)(Math.Sin(elapsedTime * Math.PI) * Math.PI / 4.0);
 
             position.Y -= 64;
             spriteBatch.Draw(background, new Rectangle(0, 0, GraphicsDevice.Viewport.Width, GraphicsDevice.Viewport.Height), Color.White);
