@@ -26,12 +26,12 @@ namespace RALRORIO.Dragoon
 		{
 			get { return model; }
 		}
-		Matrix[] skinTransforms = new Matrix[59];
+		Matrix[] skinTransforms = new Matrix[SkinModel.MaxBones];
 		public Matrix[] SkinTransforms
 		{
 			get { return skinTransforms; }
 		}
-		Matrix[] worldTransforms = new Matrix[59];
+		Matrix[] worldTransforms = new Matrix[SkinModel.MaxBones];
 		public Matrix[] WorldTransforms
 		{
 			get { return worldTransforms; }
@@ -48,11 +48,11 @@ namespace RALRORIO.Dragoon
 			animator.Draw(effect);
 		}
 
-		public Body[] Bodies = new Body[36];
+		public Body[] Bodies = new Body[(int)BodyPart.Maximum];
 		public readonly BodyParts BodyParts;
 		public Matrix World = Matrix.Identity;
 
-		Quaternion[] boneArray = new Quaternion[59 * 2];
+		Quaternion[] boneArray = new Quaternion[SkinModel.MaxBones * 2];
 
 		public Animator(SkinModel model, Sound Audio, Transit transit)
 		{
@@ -62,39 +62,39 @@ namespace RALRORIO.Dragoon
 			int i;
 			for (i = 0; i < Bodies.Length; i++)
 				Bodies[i] = new Body();
-			Bodies[17].Bounds = new Matrix(6, 0, 0, 0, 0, 6f, 0, 0, 0, 0, 6f, 0, 0, 0, 0, 1);
-			Bodies[15].Bounds = new Matrix(5, 0, 0, 0, 0, 5f, 0, 0, 0, 0, 5f, 0, 0, 0, 0, 1);
-			Bodies[16].Bounds = new Matrix(5, 0, 0, 0, 0, 5f, 0, 0, 0, 0, 5f, 0, 0, 0, 0, 1);
-			Bodies[14].Bounds = new Matrix(5, 0, 0, 0, 0, 5f, 0, 0, 0, 0, 5f, 0, 0, 0, 0, 1);
-			Bodies[11].Bounds = new Matrix(2, 0, 0, 0, 0, 20f, 0, 0, 0, 0, 50f, 0, 0, 0, 25f, 1);
-			Bodies[0].Bounds = new Matrix(4, 0, 0, 0, 0, 6f, 0, 0, 0, 0, 4f, 0, 0, 2, 0, 1);
-			Bodies[1].Bounds = new Matrix(2, 0, 0, 0, 0, 2f, 0, 0, 0, 0, 2f, 0, 0, 2, 0, 1);
-			Bodies[2].Bounds = new Matrix(4, 0, 0, 0, 0, 4f, 0, 0, 0, 0, 4f, 0, 0, 0, 0, 1);
-			Bodies[3].Bounds = new Matrix(4, 0, 0, 0, 0, 4f, 0, 0, 0, 0, 4f, 0, 0, 0, 0, 1);
-			Bodies[4].Bounds = new Matrix(8, 0, 0, 0, 0, 3f, 0, 0, 0, 0, 3f, 0, 4, 0, 0, 1);
-			Bodies[5].Bounds = new Matrix(8, 0, 0, 0, 0, 3f, 0, 0, 0, 0, 3f, 0, -4, 0, 0, 1);
-			Bodies[6].Bounds = new Matrix(8, 0, 0, 0, 0, 3f, 0, 0, 0, 0, 3f, 0, 4, 0, 0, 1);
-			Bodies[7].Bounds = new Matrix(8, 0, 0, 0, 0, 3f, 0, 0, 0, 0, 3f, 0, -4, 0, 0, 1);
-			Bodies[8].Bounds = new Matrix(2, 0, 0, 0, 0, 1f, 0, 0, 0, 0, 2f, 0, 0, 0, 0, 1);
-			Bodies[9].Bounds = new Matrix(2, 0, 0, 0, 0, 1f, 0, 0, 0, 0, 2f, 0, 0, 0, 0, 1);
-			Bodies[30].Bounds = new Matrix(2f, 0, 0, 0, 0, 1f, 0, 0, 0, 0, 2f, 0, 0, 0, 0, 1);
-			Bodies[32].Bounds = new Matrix(2f, 0, 0, 0, 0, 1f, 0, 0, 0, 0, 2f, 0, 0, 0, 0, 1);
-			Bodies[34].Bounds = new Matrix(2f, 0, 0, 0, 0, 1f, 0, 0, 0, 0, 2f, 0, 0, 0, 0, 1);
-			Bodies[31].Bounds = new Matrix(2f, 0, 0, 0, 0, 1f, 0, 0, 0, 0, 2f, 0, 0, 0, 0, 1);
-			Bodies[33].Bounds = new Matrix(2f, 0, 0, 0, 0, 1f, 0, 0, 0, 0, 2f, 0, 0, 0, 0, 1);
-			Bodies[35].Bounds = new Matrix(2f, 0, 0, 0, 0, 1f, 0, 0, 0, 0, 2f, 0, 0, 0, 0, 1);
-			Bodies[18].Bounds = new Matrix(4, 0, 0, 0, 0, 10f, 0, 0, 0, 0, 4f, 0, 0, -7, 0, 1);
-			Bodies[19].Bounds = new Matrix(3, 0, 0, 0, 0, 10f, 0, 0, 0, 0, 3f, 0, 0, -7, 0, 1);
-			Bodies[20].Bounds = new Matrix(3, 0, 0, 0, 0, 10f, 0, 0, 0, 0, 3f, 0, 0, -7, 0, 1);
-			Bodies[21].Bounds = new Matrix(3, 0, 0, 0, 0, 10f, 0, 0, 0, 0, 3f, 0, 0, -7, 0, 1);
-			Bodies[22].Bounds = new Matrix(3, 0, 0, 0, 0, 3f, 0, 0, 0, 0, 3f, 0, 0, 0, 0, 1);
-			Bodies[23].Bounds = new Matrix(3, 0, 0, 0, 0, 3f, 0, 0, 0, 0, 3f, 0, 0, 0, 0, 1);
-			Bodies[24].Bounds = new Matrix(3, 0, 0, 0, 0, 3f, 0, 0, 0, 0, 4f, 0, 0, 0, 0, 1);
-			Bodies[25].Bounds = new Matrix(3, 0, 0, 0, 0, 3f, 0, 0, 0, 0, 4f, 0, 0, 0, 0, 1);
-			Bodies[26].Bounds = new Matrix(3, 0, 0, 0, 0, 3f, 0, 0, 0, 0, 3f, 0, 0, 0, 0, 1);
-			Bodies[27].Bounds = new Matrix(3, 0, 0, 0, 0, 3f, 0, 0, 0, 0, 3f, 0, 0, 0, 0, 1);
-			Bodies[11].Invinsible = true;
-			Bodies[10].Invinsible = true;
+			Bodies[(int)BodyPart.Hip].Bounds = new Matrix(6, 0, 0, 0, 0, 6f, 0, 0, 0, 0, 6f, 0, 0, 0, 0, 1);
+			Bodies[(int)BodyPart.Waist].Bounds = new Matrix(5, 0, 0, 0, 0, 5f, 0, 0, 0, 0, 5f, 0, 0, 0, 0, 1);
+			Bodies[(int)BodyPart.Abdomen].Bounds = new Matrix(5, 0, 0, 0, 0, 5f, 0, 0, 0, 0, 5f, 0, 0, 0, 0, 1);
+			Bodies[(int)BodyPart.Chest].Bounds = new Matrix(5, 0, 0, 0, 0, 5f, 0, 0, 0, 0, 5f, 0, 0, 0, 0, 1);
+			Bodies[(int)BodyPart.WeaponR].Bounds = new Matrix(2, 0, 0, 0, 0, 20f, 0, 0, 0, 0, 50f, 0, 0, 0, 25f, 1);
+			Bodies[(int)BodyPart.Head].Bounds = new Matrix(4, 0, 0, 0, 0, 6f, 0, 0, 0, 0, 4f, 0, 0, 2, 0, 1);
+			Bodies[(int)BodyPart.Neck].Bounds = new Matrix(2, 0, 0, 0, 0, 2f, 0, 0, 0, 0, 2f, 0, 0, 2, 0, 1);
+			Bodies[(int)BodyPart.ShoulderL].Bounds = new Matrix(4, 0, 0, 0, 0, 4f, 0, 0, 0, 0, 4f, 0, 0, 0, 0, 1);
+			Bodies[(int)BodyPart.ShoulderR].Bounds = new Matrix(4, 0, 0, 0, 0, 4f, 0, 0, 0, 0, 4f, 0, 0, 0, 0, 1);
+			Bodies[(int)BodyPart.UArmL].Bounds = new Matrix(8, 0, 0, 0, 0, 3f, 0, 0, 0, 0, 3f, 0, 4, 0, 0, 1);
+			Bodies[(int)BodyPart.UArmR].Bounds = new Matrix(8, 0, 0, 0, 0, 3f, 0, 0, 0, 0, 3f, 0, -4, 0, 0, 1);
+			Bodies[(int)BodyPart.LArmL].Bounds = new Matrix(8, 0, 0, 0, 0, 3f, 0, 0, 0, 0, 3f, 0, 4, 0, 0, 1);
+			Bodies[(int)BodyPart.LArmR].Bounds = new Matrix(8, 0, 0, 0, 0, 3f, 0, 0, 0, 0, 3f, 0, -4, 0, 0, 1);
+			Bodies[(int)BodyPart.HandL].Bounds = new Matrix(2, 0, 0, 0, 0, 1f, 0, 0, 0, 0, 2f, 0, 0, 0, 0, 1);
+			Bodies[(int)BodyPart.HandR].Bounds = new Matrix(2, 0, 0, 0, 0, 1f, 0, 0, 0, 0, 2f, 0, 0, 0, 0, 1);
+			Bodies[(int)BodyPart.Finger11L].Bounds = new Matrix(2f, 0, 0, 0, 0, 1f, 0, 0, 0, 0, 2f, 0, 0, 0, 0, 1);
+			Bodies[(int)BodyPart.Finger12L].Bounds = new Matrix(2f, 0, 0, 0, 0, 1f, 0, 0, 0, 0, 2f, 0, 0, 0, 0, 1);
+			Bodies[(int)BodyPart.Finger13L].Bounds = new Matrix(2f, 0, 0, 0, 0, 1f, 0, 0, 0, 0, 2f, 0, 0, 0, 0, 1);
+			Bodies[(int)BodyPart.Finger11R].Bounds = new Matrix(2f, 0, 0, 0, 0, 1f, 0, 0, 0, 0, 2f, 0, 0, 0, 0, 1);
+			Bodies[(int)BodyPart.Finger12R].Bounds = new Matrix(2f, 0, 0, 0, 0, 1f, 0, 0, 0, 0, 2f, 0, 0, 0, 0, 1);
+			Bodies[(int)BodyPart.Finger13R].Bounds = new Matrix(2f, 0, 0, 0, 0, 1f, 0, 0, 0, 0, 2f, 0, 0, 0, 0, 1);
+			Bodies[(int)BodyPart.ULegL].Bounds = new Matrix(4, 0, 0, 0, 0, 10f, 0, 0, 0, 0, 4f, 0, 0, -7, 0, 1);
+			Bodies[(int)BodyPart.ULegR].Bounds = new Matrix(3, 0, 0, 0, 0, 10f, 0, 0, 0, 0, 3f, 0, 0, -7, 0, 1);
+			Bodies[(int)BodyPart.LLegL].Bounds = new Matrix(3, 0, 0, 0, 0, 10f, 0, 0, 0, 0, 3f, 0, 0, -7, 0, 1);
+			Bodies[(int)BodyPart.LLegR].Bounds = new Matrix(3, 0, 0, 0, 0, 10f, 0, 0, 0, 0, 3f, 0, 0, -7, 0, 1);
+			Bodies[(int)BodyPart.FootL].Bounds = new Matrix(3, 0, 0, 0, 0, 3f, 0, 0, 0, 0, 3f, 0, 0, 0, 0, 1);
+			Bodies[(int)BodyPart.FootR].Bounds = new Matrix(3, 0, 0, 0, 0, 3f, 0, 0, 0, 0, 3f, 0, 0, 0, 0, 1);
+			Bodies[(int)BodyPart.ToeL].Bounds = new Matrix(3, 0, 0, 0, 0, 3f, 0, 0, 0, 0, 4f, 0, 0, 0, 0, 1);
+			Bodies[(int)BodyPart.ToeR].Bounds = new Matrix(3, 0, 0, 0, 0, 3f, 0, 0, 0, 0, 4f, 0, 0, 0, 0, 1);
+			Bodies[(int)BodyPart.BustL].Bounds = new Matrix(3, 0, 0, 0, 0, 3f, 0, 0, 0, 0, 3f, 0, 0, 0, 0, 1);
+			Bodies[(int)BodyPart.BustR].Bounds = new Matrix(3, 0, 0, 0, 0, 3f, 0, 0, 0, 0, 3f, 0, 0, 0, 0, 1);
+			Bodies[(int)BodyPart.WeaponR].Invinsible = true;
+			Bodies[(int)BodyPart.WeaponL].Invinsible = true;
 			this.BodyParts = new BodyParts(model);
 			this.Audio = Audio;
 			animator.Players.Add(player);
