@@ -43,9 +43,9 @@ namespace RALRORIO.Dragoon
 			}
 		}
 
-		public void ReceiveHit(int Damage)
+		public void ReceiveHit(int damage)
 		{
-			Life -= Damage;
+			Life -= damage;
 			Combo++;
 		}
 		public void FinishCombo()

@@ -54,7 +54,7 @@ namespace RALRORIO.Dragoon
 
 		Quaternion[] boneArray = new Quaternion[SkinModel.MaxBones * 2];
 
-		public Animator(SkinModel model, Sound Audio, Transit transit)
+		public Animator(SkinModel model, Sound audio, Transit transit)
 		{
 			this.model = model;
 			animator.Model = model;
@@ -96,19 +96,19 @@ namespace RALRORIO.Dragoon
 			Bodies[(int)BodyPart.WeaponR].Invinsible = true;
 			Bodies[(int)BodyPart.WeaponL].Invinsible = true;
 			this.BodyParts = new BodyParts(model);
-			this.Audio = Audio;
+			this.Audio = audio;
 			animator.Players.Add(player);
 			StartClip("Confront");
 		}
 
-		public void Update(int elaspedFrames, Matrix world)
+		public void Update(int elapsedFrames, Matrix world)
 		{
 			Layout.Apply(world);
-			if (elaspedFrames != 0)
+			if (elapsedFrames != 0)
 			{
 				foreach (IAnimationPlayer player in animator.Players)
 				{
-					player.Time += elaspedFrames;
+					player.Time += elapsedFrames;
 					if (player.Time >= player.Animation.Duration)
 						player.Time = 0;
 				}
@@ -119,9 +119,9 @@ namespace RALRORIO.Dragoon
 			animator.Model.Bones.SkinTransformsAsDualQuaternion.CopyTo(boneArray, 0);
 		}
 
-		public void StartClip(string Name)
+		public void StartClip(string name)
 		{
-			player.Animation = animator.Model.Animations[Name];
+			player.Animation = animator.Model.Animations[name];
 		}
 		public void StartClip(Animation clip)
 		{
