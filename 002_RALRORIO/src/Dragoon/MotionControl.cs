@@ -22,12 +22,12 @@ namespace RALRORIO.Dragoon
         /// <summary>
         /// モーション クリップ
         /// </summary>
-        private readonly Clips Clips;
+        private readonly Clips clips;
         
         /// <summary>
         /// 現在のアニメーション クリップ
         /// </summary>
-        private Animation Clip;
+        private Animation clip;
 
         /// <summary>
         /// 現在のモーションのコード
@@ -150,7 +150,7 @@ namespace RALRORIO.Dragoon
         /// <summary>
         /// モーション テーブル
         /// </summary>
-        private readonly Motions Motions = Motions.Preset;
+        private readonly Motions motions = Motions.Preset;
 
         /// <summary>
         /// モーション
@@ -159,9 +159,9 @@ namespace RALRORIO.Dragoon
 
         public Int32 ClipRepeats;
 
-        private Int32 MotionFrame;
+        private Int32 motionFrame;
 
-        private readonly List<Moment> nextRegidents = new List<Moment>();
+        private readonly List<Moment> nextResidents = new List<Moment>();
 
         private Vector3 velocity;
         
@@ -249,28 +249,27 @@ namespace RALRORIO.Dragoon
         /// <summary>
         /// <see cref="Flip"/> が <see langword="true"/> の場合は入力を左右に交換する。
         /// </summary>
-        public InputButtons ApplyFlip(InputButtons Buttons)
+        public InputButtons ApplyFlip(InputButtons buttons)
         {
             if (this.Flip)
             {
-                var Base = Buttons & ~(InputButtons.Left | InputButtons.Right);
-                var Value = Base;
+                var value = buttons & ~(InputButtons.Left | InputButtons.Right);
 
-                if ((Buttons & InputButtons.Left) != 0)
+                if ((buttons & InputButtons.Left) != 0)
                 {
-                    Value |= InputButtons.Right;
+                    value |= InputButtons.Right;
                 }
 
-                if ((Buttons & InputButtons.Right) != 0)
+                if ((buttons & InputButtons.Right) != 0)
                 {
-                    Value |= InputButtons.Left;
+                    value |= InputButtons.Left;
                 }
 
-                return Value;
+                return value;
             }
             else
             {
-                return Buttons;
+                return buttons;
             }
         }
         
@@ -305,10 +304,10 @@ namespace RALRORIO.Dragoon
 
         public readonly Shock Shock = new Shock();
 
-        public MotionControl(Clips Clips, Animator Animator)
+        public MotionControl(Clips clips, Animator animator)
         {
-            this.Clips = Clips;
-            this.Animator = Animator;
+            this.clips = clips;
+            this.Animator = animator;
         }
 
         public void Jump(MotionKind Code, Int32 Frame)
@@ -339,18 +338,18 @@ namespace RALRORIO.Dragoon
             ClearResidents();
 
             this.code = Code;
-            this.motion = Motions[Code];
-            Clip = Clips[Code];
+            this.motion = motions[Code];
+            clip = clips[Code];
 
-            if (Clip == null)
+            if (clip == null)
             {
                 throw new IndexOutOfRangeException(String.Format("Motion '{0}' is not found.", Code));
             }
 
-            Animator.StartClip(this.Clip);
+            Animator.StartClip(this.clip);
 
             this.frame = Frame;
-            this.MotionFrame = Frame;
+            this.motionFrame = Frame;
 
             Animator.Player.Time = 0;
             Animator.Update(1, this.Animator.World);
@@ -360,13 +359,13 @@ namespace RALRORIO.Dragoon
 
         public void AddResidents(Moment[] moments)
         {
-            nextRegidents.AddRange(moments);
+            nextResidents.AddRange(moments);
             hasNextResidents = true;
         }
 
         public void ClearResidents()
         {
-            nextRegidents.Clear();
+            nextResidents.Clear();
             hasNextResidents = true;
         }
 
@@ -376,7 +375,7 @@ namespace RALRORIO.Dragoon
 
             this.frame += Step;
 
-            if (this.frame >= this.Clip.Duration)
+            if (this.frame >= this.clip.Duration)
             {
                 this.frame = 0;
                 this.ClipRepeats++;
@@ -395,7 +394,7 @@ namespace RALRORIO.Dragoon
 
                     if (Wait <= 0)
                     {
-                        this.motion.Timeline[this.MotionFrame].Apply(this);
+                        this.motion.Timeline[this.motionFrame].Apply(this);
                     }
                     else
                     {
@@ -412,8 +411,8 @@ namespace RALRORIO.Dragoon
                     if (hasNextResidents)
                     {
                         Residents.Clear();
-                        Residents.AddRange(nextRegidents);
-                        nextRegidents.Clear();
+                        Residents.AddRange(nextResidents);
+                        nextResidents.Clear();
                         hasNextResidents = false;
                     }
                 }
@@ -421,11 +420,11 @@ namespace RALRORIO.Dragoon
 
             if (!Break)
             {
-                this.MotionFrame += Step;
+                this.motionFrame += Step;
 
-                if (this.motion != null && MotionFrame >= this.motion.Timeline.Length)
+                if (this.motion != null && motionFrame >= this.motion.Timeline.Length)
                 {
-                    this.MotionFrame = 0;
+                    this.motionFrame = 0;
                 }
             }
 
