@@ -30,20 +30,20 @@ namespace RALRORIO.Dragoon {
 	}
 
 	internal class SwitchMoment : Moment {
-		private readonly Moment Default;
-		private readonly Moment[] Cases;
+		private readonly Moment defaultMoment;
+		private readonly Moment[] cases;
 
 		public SwitchMoment(Moment @default, params Moment[] cases) {
-			this.Default = @default;
-			this.Cases = cases;
+			this.defaultMoment = @default;
+			this.cases = cases;
 		}
 
 		public override void Apply(MotionControl Control) {
-			if (Control.Register < 0 || Control.Register >= Cases.Length) {
-				if (Default != null) Default.Apply(Control);
+			if (Control.Register < 0 || Control.Register >= cases.Length) {
+				if (defaultMoment != null) defaultMoment.Apply(Control);
 				return;
 			}
-			var moment = Cases[Control.Register];
+			var moment = cases[Control.Register];
 			if (moment != null) moment.Apply(Control);
 		}
 	}
@@ -231,8 +231,8 @@ namespace RALRORIO.Dragoon {
 	internal class ResidentMoment : Moment {
 		private readonly Moment[] moments;
 
-		public ResidentMoment(params Moment[] Moment) {
-			this.moments = Moment;
+		public ResidentMoment(params Moment[] moments) {
+			this.moments = moments;
 		}
 
 		public override void Apply(MotionControl Control) {
@@ -380,16 +380,16 @@ namespace RALRORIO.Dragoon {
 	}
 
 	internal class WaitMoment : Moment {
-		private readonly Int32 WaitFrames;
+		private readonly Int32 waitFrames;
 		public static WaitMoment One = new WaitMoment(1);
 		public static WaitMoment Two = new WaitMoment(2);
 
 		public WaitMoment(Int32 WaitFrames) {
-			this.WaitFrames = WaitFrames;
+			this.waitFrames = WaitFrames;
 		}
 
 		public override void Apply(MotionControl Control) {
-			Control.Wait = WaitFrames;
+			Control.Wait = waitFrames;
 		}
 	}
 

@@ -10,7 +10,7 @@ namespace RALRORIO.Dragoon
 		{
 			Preset = new Motions();
 			foreach (var item in presets)
-				Preset.Items[(byte)item.Kind] = item;
+				Preset.items[(byte)item.Kind] = item;
 		}
 
 		private class Moments : Moment
@@ -33,9 +33,9 @@ namespace RALRORIO.Dragoon
 
 		public	Motion	this[MotionKind Kind]
 		{
-			get { return Items[(byte)Kind]; }
+			get { return items[(byte)Kind]; }
 		}
-		private readonly Motion[] Items =
+		private readonly Motion[] items =
 			new Motion[(byte)MotionKind.Maximum];
 
 		private static Moments BranchBoutResult(MotionKind Kind)
