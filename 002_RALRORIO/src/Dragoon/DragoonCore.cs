@@ -19,7 +19,7 @@ namespace RALRORIO.Dragoon
         readonly RefereeDisplay refereeDisplay;
         readonly FrustumColliderDisplay frustumColliderDisplay;
         readonly PageFeeder pageFeeder;
-        readonly ElapseTimeCounter Timer = new ElapseTimeCounter();
+        readonly ElapseTimeCounter timer = new ElapseTimeCounter();
 
         readonly Sound audio = new Sound();
         readonly Splatter splatter;
@@ -48,7 +48,7 @@ namespace RALRORIO.Dragoon
         RecorderDisplay recorderDisplay;
         RALRORIO.Dragoon.RibbonDisplay ribbonDisplay;
         public readonly Property<GameState> gameState = new Property<GameState>(GameState.Play);
-        bool IsFreePlaying;
+        bool isFreePlaying;
         GameMode gameMode;
         TitleDisplay titleDisplay;
         readonly PerformanceDisplay performanceDisplay;
@@ -140,7 +140,7 @@ namespace RALRORIO.Dragoon
                 {
                     selector.StateChanged += new EventHandler(SelectorStateChanged);
                 }
-                Components.Add(timeDisplay = new TimeDisplay(Game, Timer));
+                Components.Add(timeDisplay = new TimeDisplay(Game, timer));
                 Components.Add(ribbonDisplay);
                 Components.Add(actorDisplay0.gaugeDisplay = new GaugeDisplay(Game));
                 Components.Add(actorDisplay1.gaugeDisplay = new GaugeDisplay(Game));
@@ -330,7 +330,7 @@ namespace RALRORIO.Dragoon
             timeDisplay.Enabled = false;
             burn.Visible = false;
 
-            IsFreePlaying = true;
+            isFreePlaying = true;
             actors[0].MotionControl.Playable = true;
             actors[1].MotionControl.Playable = true;
             actorSelectors.Enabled = true;
@@ -385,7 +385,7 @@ namespace RALRORIO.Dragoon
                     camera.Transit.Velocity = 0f;
                     camera.UpdateBattle();
 
-                    IsFreePlaying = false;
+                    isFreePlaying = false;
                     frustumColliderDisplay.Visible = settings.ActorGuideVisible.Value;
                     OpenMainMenu();
                     break;
@@ -409,7 +409,7 @@ namespace RALRORIO.Dragoon
                     actors[1].CostumePlayer.Current =
                         actorSelectors.GetSelectedCostume(1);
 
-                    IsFreePlaying = false;
+                    isFreePlaying = false;
                     frustumColliderDisplay.Visible = settings.ActorGuideVisible.Value;
                     StartNewGame(actorSelectors.NextMode,
                         actorSelectors.GetBrainKind(0),
@@ -794,11 +794,11 @@ namespace RALRORIO.Dragoon
             actorDisplay1.guideDisplay.Camera = camera;
             actorDisplay0.guideDisplay.Target = worldDisplay.actors[0];
             actorDisplay1.guideDisplay.Target = worldDisplay.actors[1];
-            Timer.State = gameState;
+            timer.State = gameState;
             refereeDisplay.Referee = new Referee(
                 worldDisplay.actors[0],
                 worldDisplay.actors[1],
-                Timer,
+                timer,
                 settings,
                 gameState,
                 music);
@@ -1182,7 +1182,7 @@ namespace RALRORIO.Dragoon
                 actor0.Update(gameTime);
                 actor1.Update(gameTime);
             }
-            else if (IsFreePlaying)
+            else if (isFreePlaying)
             {
                 actor0.Update(gameTime);
                 actor1.Update(gameTime);
@@ -1314,7 +1314,7 @@ namespace RALRORIO.Dragoon
             {
                 float luminance = frame >= FramesPerHalfTwinkle ?
                     (FramesPerHalfTwinkle + FramesPerHalfTwinkle) - frame : frame;
-                luminance /= (float)FramesPerHalfTwinkle;
+                luminance /= FramesPerHalfTwinkle;
                 var color = new Color(Microsoft.Xna.Framework.Graphics.Color.White, luminance);
                 Vector2 position = Helper.GetSize(this.GraphicsDevice.Viewport);
                 Vector2 scale = ScaleHelper.Scale(this) * 0.35f;
