@@ -288,13 +288,13 @@ namespace RALRORIO.Dragoon
             actors.Add(new Actor(Audio));
             actors.Add(new Actor(Audio));
             {
-                var m = Game.Content.Load<XModelDocument>("../XMContent/ActorSub2");
-                var m2 = m.ToModel(GraphicsDevice, "../XMContent", Game.Content, true);
-                m2.SetMeshVisible("Instrument", false);
-                m2.SetMeshVisible("InstrumentPanel", false);
-                m2.SetMeshVisible("Graph", false);
-                actors[0].Animator = new Animator(m2, Audio, transit);
-                actors[1].Animator = new Animator(m2, Audio, transit);
+                var document = Game.Content.Load<XModelDocument>("../XMContent/ActorSub2");
+                var model = document.ToModel(GraphicsDevice, "../XMContent", Game.Content, true);
+                model.SetMeshVisible("Instrument", false);
+                model.SetMeshVisible("InstrumentPanel", false);
+                model.SetMeshVisible("Graph", false);
+                actors[0].Animator = new Animator(model, Audio, transit);
+                actors[1].Animator = new Animator(model, Audio, transit);
             }
             actors[0].Animator.Layout.BustShotRotation = Quaternion.CreateFromAxisAngle(Vector3.Up,
                 MathHelper.ToRadians(-60.0f));
