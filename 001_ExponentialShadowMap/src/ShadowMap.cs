@@ -109,8 +109,8 @@ namespace ExponentialShadowMap
 		RenderTarget2D filter;
 		DepthStencilBuffer depth;
 
-		int Width = 512;
-		int Height = 512;
+		int width = 512;
+		int height = 512;
 
 		private readonly ShadowSettings settings = new ShadowSettings();
 
@@ -147,14 +147,14 @@ namespace ExponentialShadowMap
 		/// </summary>
 		public ShadowMap(GraphicsDevice graphicsDevice, ContentManager content, int width, int height)
 		{
-			Width = width;
-			Height = height;
+			this.width = width;
+			this.height = height;
 			this.graphicsDevice = graphicsDevice;
 			defaultEffect = content.Load<Effect>("ShadowMap");
 			defaultShadowEffect = new ShadowEffect(defaultEffect);
-			shadow = new RenderTarget2D(GraphicsDevice, Width, Height, 1, SurfaceFormat.Single, MultiSampleType.None, 0, RenderTargetUsage.PlatformContents);
-			filter = new RenderTarget2D(GraphicsDevice, Width, Height, 1, SurfaceFormat.Single, MultiSampleType.None, 0, RenderTargetUsage.PlatformContents);
-			depth = new DepthStencilBuffer(GraphicsDevice, Width, Height, DepthFormat.Depth24, MultiSampleType.None, 0);
+			shadow = new RenderTarget2D(GraphicsDevice, width, height, 1, SurfaceFormat.Single, MultiSampleType.None, 0, RenderTargetUsage.PlatformContents);
+			filter = new RenderTarget2D(GraphicsDevice, width, height, 1, SurfaceFormat.Single, MultiSampleType.None, 0, RenderTargetUsage.PlatformContents);
+			depth = new DepthStencilBuffer(GraphicsDevice, width, height, DepthFormat.Depth24, MultiSampleType.None, 0);
 			quad = new QuadFiller(GraphicsDevice);
 		}
 
@@ -396,7 +396,7 @@ namespace ExponentialShadowMap
 			parameters["LargeConstant"].SetValue(settings.LargeConstant);
 			parameters["ShadowThreshold"].SetValue(settings.ShadowThreshold);
 			parameters["DepthOffset"].SetValue(settings.DepthOffset);
-			parameters["InverseResolution"].SetValue(new Vector2(1.0f / Width, 1.0f / Height));
+			parameters["InverseResolution"].SetValue(new Vector2(1.0f / width, 1.0f / height));
 		}
 
 		/// <summary>
