@@ -230,7 +230,7 @@ namespace ExponentialShadowMap
 
 		public void DrawCasterModel(Model model)
 		{
-			EffectParameter DiffuseColorParameter = defaultEffect.Parameters["DiffuseColor"];
+			EffectParameter diffuseColorParameter = defaultEffect.Parameters["DiffuseColor"];
 
 			// Begin effect to draw.
 			defaultEffect.Begin();
@@ -250,9 +250,9 @@ namespace ExponentialShadowMap
 					// Draw each ModelMeshPart in the mesh
 					foreach (ModelMeshPart part in mesh.MeshParts)
 					{
-						var e = (BasicEffect)part.Effect;
+						var basicEffect = (BasicEffect)part.Effect;
 						// Set the overridden DiffuseColor parameter value
-						DiffuseColorParameter.SetValue(e.DiffuseColor);
+						diffuseColorParameter.SetValue(basicEffect.DiffuseColor);
 
 						// Must call CommitChanges() for effect parameters to update.
 						defaultEffect.CommitChanges();
@@ -278,8 +278,8 @@ namespace ExponentialShadowMap
 
 		public void DrawReceiverModel(Model model)
 		{
-			EffectParameter DiffuseColorParameter = defaultEffect.Parameters["DiffuseColor"];
-			EffectParameter TextureParameter = defaultEffect.Parameters["Texture"];
+			EffectParameter diffuseColorParameter = defaultEffect.Parameters["DiffuseColor"];
+			EffectParameter textureParameter = defaultEffect.Parameters["Texture"];
 
 			// Begin effect to draw.
 			defaultEffect.Begin();
@@ -299,10 +299,10 @@ namespace ExponentialShadowMap
 					// Draw each ModelMeshPart in the mesh
 					foreach (ModelMeshPart part in mesh.MeshParts)
 					{
-						var m = (BasicEffect)part.Effect;
+						var basicEffect = (BasicEffect)part.Effect;
 						// Set the overridden DiffuseColor parameter value
-						DiffuseColorParameter.SetValue(m.DiffuseColor);
-						TextureParameter.SetValue(m.Texture);
+						diffuseColorParameter.SetValue(basicEffect.DiffuseColor);
+						textureParameter.SetValue(basicEffect.Texture);
 
 						// Must call CommitChanges() for effect parameters to update.
 						defaultEffect.CommitChanges();
