@@ -7,13 +7,13 @@ namespace RALRORIO.Sphynx
 {
     class GridDisplay
     {
-        readonly VectorGraphics Graphics;
+        readonly VectorGraphics graphics;
         readonly Camera camera;
-        public GridDisplay(VectorGraphics Graphics, Camera camera)
+        public GridDisplay(VectorGraphics graphics, Camera camera)
         {
-            this.Graphics = Graphics;
+            this.graphics = graphics;
             this.camera = camera;
-            Graphics.Camera = camera;
+            graphics.Camera = camera;
         }
         static readonly float[] table = new float[]
 {
@@ -30,8 +30,8 @@ namespace RALRORIO.Sphynx
         public int Bounds = 40;
         public void Draw(Vector3 gridSize)
         {
-            Graphics.Camera = camera;
-            Graphics.Begin();
+            graphics.Camera = camera;
+            graphics.Begin();
 
             Vector3 a = new Vector3(0, -Bounds, 1);
             Vector3 b = new Vector3(0, Bounds, 1);
@@ -41,7 +41,7 @@ namespace RALRORIO.Sphynx
                 a.X = x;
                 b.X = x;
                 var c = new Color(color, table[Math.Abs(x) % l]);
-                Graphics.DrawLine(a * gridSize,
+                graphics.DrawLine(a * gridSize,
                     c,
                     b * gridSize,
                     c);
@@ -53,13 +53,13 @@ namespace RALRORIO.Sphynx
                 a.Y = y;
                 b.Y = y;
                 var c = new Color(color, table[Math.Abs(y) % l]);
-                Graphics.DrawLine(a * gridSize,
+                graphics.DrawLine(a * gridSize,
                     c,
                     b * gridSize,
                     c);
             }
 
-            Graphics.End();
+            graphics.End();
         }
     }
 }
