@@ -50,10 +50,10 @@ namespace RALRORIO.Sphynx
             //This will build the Cameras Viewing Matrix
             View = Matrix.CreateLookAt(this.cameraPosition = cameraPosition, cameraTarget, cameraUpVector);
         }
-        public void SetPerspectiveFieldOfView(float fieldOfView, float aspectRatio, float nearPlaneDistance, float farPlaneDisntace)
+        public void SetPerspectiveFieldOfView(float fieldOfView, float aspectRatio, float nearPlaneDistance, float farPlaneDistance)
         {
             //Projection
-            Projection = Matrix.CreatePerspectiveFieldOfView(FieldOfView = fieldOfView, AspectRatio = aspectRatio, NearPlaneDistance = nearPlaneDistance, FarPlaneDistance = farPlaneDisntace);
+            Projection = Matrix.CreatePerspectiveFieldOfView(FieldOfView = fieldOfView, AspectRatio = aspectRatio, NearPlaneDistance = nearPlaneDistance, FarPlaneDistance = farPlaneDistance);
         }
 
         public float FieldOfView { get; set; }
@@ -94,10 +94,10 @@ namespace RALRORIO.Sphynx
 
         public bool EditStyleScroll = true;
 
-        public ActiveCamera(GraphicsDevice GraphicsDevice)
+        public ActiveCamera(GraphicsDevice graphicsDevice)
             : base()
         {
-            this.GraphicsDevice = GraphicsDevice;
+            this.GraphicsDevice = graphicsDevice;
         }
 
         /// <summary>
@@ -117,11 +117,11 @@ namespace RALRORIO.Sphynx
                 {
                     Vector2 lastPosition = CurrentTargetPosition;
                     CurrentTargetPosition = Vector2.Lerp(CurrentTargetPosition, Target.Position, 0.05f);
-                    Vector2 ScrollDiff = CurrentTargetPosition - lastPosition;
-                    ScrollDiff *= new Vector2(GraphicsDevice.Viewport.Width / 2.0f / (size * aspect), GraphicsDevice.Viewport.Height / -2.0f / size);
+                    Vector2 scrollDiff = CurrentTargetPosition - lastPosition;
+                    scrollDiff *= new Vector2(GraphicsDevice.Viewport.Width / 2.0f / (size * aspect), GraphicsDevice.Viewport.Height / -2.0f / size);
 
                     MouseState m = Mouse.GetState();
-                    Mouse.SetPosition(m.X - (int)ScrollDiff.X, m.Y - (int)ScrollDiff.Y);
+                    Mouse.SetPosition(m.X - (int)scrollDiff.X, m.Y - (int)scrollDiff.Y);
                 }
             }
             else if(Target != null)
