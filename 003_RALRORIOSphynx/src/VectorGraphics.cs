@@ -309,7 +309,7 @@ namespace RALRORIO.Sphynx
         static VectorGraphics()
         {
             ellipseVertices = new Vector2[64];
-            var between = 2 * Math.PI / (double)ellipseVertices.Length;
+            var between = 2 * Math.PI / ellipseVertices.Length;
             for (int i = 0; i < ellipseVertices.Length; i++)
             {
                 var theta = between * i;
