@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework.Graphics;
 using RALRORIO;
 using RALRORIO.Framework;
 using RALRORIO.Sphynx;
-using RALRORIO.Sphynx.Primitives;
 using MathHelper = Microsoft.Xna.Framework.MathHelper;
 
 namespace RALRORIO
