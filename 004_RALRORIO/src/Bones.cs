@@ -21,15 +21,15 @@ namespace RALRORIO
 		List<Bone> traversalBones;
 
 		// Scrap array which stores the absolute transform for each bone while processing skinning.
-		Matrix[] skinTransforms = new Matrix[59];
+		Matrix[] skinTransforms = new Matrix[SkinModel.MaxBones];
 		/// <summary>
 		/// Reused on every frame. Every Bone.Index must stay below the array length.
 		/// </summary>
-		Matrix[] worldTransforms = new Matrix[59];
+		Matrix[] worldTransforms = new Matrix[SkinModel.MaxBones];
 		/// <summary>
 		/// Holds two quaternions per skin matrix: the real part at 2i and the dual part at 2i+1.
 		/// </summary>
-		Quaternion[] skinTransformsAsDualQuaternion = new Quaternion[118];
+		Quaternion[] skinTransformsAsDualQuaternion = new Quaternion[SkinModel.MaxBones * 2];
 
 		internal Bones() { }
 
