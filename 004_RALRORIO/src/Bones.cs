@@ -36,7 +36,7 @@ namespace RALRORIO
 		public Bones( List<Bone> bones )
 		{
 			// Add all the child bones to the parent bones.
-			Dictionary = new Dictionary<string, Bone>( bones.Count );
+			bonesByName = new Dictionary<string, Bone>( bones.Count );
 
 			int index = 0;
 			foreach ( var bone in bones )
@@ -45,13 +45,13 @@ namespace RALRORIO
 				// traversal order, so the two numberings can differ.
 				bone.Index = index++;
 				// Dictionary.Add throws ArgumentException when two bones share a name.
-				Dictionary.Add( bone.Name, bone );
+				bonesByName.Add( bone.Name, bone );
 			}
 
 			foreach ( var bone in bones )
 			{
 				// A Parent name that matches no bone throws KeyNotFoundException here.
-				bone.ParentBone = ( bone.Parent == null ) ? null : Dictionary[bone.Parent];
+				bone.ParentBone = ( bone.Parent == null ) ? null : bonesByName[bone.Parent];
 
 				if ( bone.ParentBone != null )
 					bone.ParentBone.ChildBones.Add( bone );
@@ -186,11 +186,11 @@ namespace RALRORIO
 			{
 				Bone b;
 
-				if ( Dictionary == null )
-					Dictionary = traversalBones.ToDictionary( bone => bone.Name );
+				if ( bonesByName == null )
+					bonesByName = traversalBones.ToDictionary( bone => bone.Name );
 
 				// Returns null instead of throwing when no bone has that name.
-				return Dictionary.TryGetValue( name, out b ) ? b : null;
+				return bonesByName.TryGetValue( name, out b ) ? b : null;
 			}
 		}
 
@@ -228,6 +228,6 @@ namespace RALRORIO
 			}
 		}
 
-		Dictionary<string, Bone> Dictionary;
+		Dictionary<string, Bone> bonesByName;
 	}
 }
