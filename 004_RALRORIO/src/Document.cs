@@ -26,9 +26,9 @@ namespace RALRORIO
 		/// Reads each child of the Vertices element as one DesignVertex. Only the first component
 		/// of BoneWeight is kept, so a vertex carries four bone indices but a single weight.
 		/// </summary>
-		List<DesignVertex> ReadVertices( XmlElement meshes )
+		List<DesignVertex> ReadVertices( XmlElement _mesh )
 		{
-			var _vertices = meshes["Vertices"];
+			var _vertices = _mesh["Vertices"];
 			var vertices = new List<DesignVertex>();
 
 			DesignVertex v;
@@ -443,12 +443,12 @@ namespace RALRORIO
 
 			document.Load( fileName );
 
-			var xeElement = document["Model"];
+			var _model = document["Model"];
 
-			Materials = ReadMaterials( xeElement );
-			Meshes = ReadMeshes( xeElement );
-			Animations = new Animations( ReadAnimations( xeElement ) );
-			Bones = ReadBones( xeElement );
+			Materials = ReadMaterials( _model );
+			Meshes = ReadMeshes( _model );
+			Animations = new Animations( ReadAnimations( _model ) );
+			Bones = ReadBones( _model );
 		}
 
 		void WriteMaterials( XmlElement _model, List<Material> materials )
@@ -471,9 +471,9 @@ namespace RALRORIO
 			}
 		}
 
-		void WriteVertices( XmlElement _meshes, List<DesignVertex> vertices )
+		void WriteVertices( XmlElement _mesh, List<DesignVertex> vertices )
 		{
-			var _vertices = Helper.AppendChild( _meshes, "Vertices" );
+			var _vertices = Helper.AppendChild( _mesh, "Vertices" );
 			XmlElement _vertex;
 
 			for ( int i = 0; i < vertices.Count; i++ )
@@ -557,9 +557,9 @@ namespace RALRORIO
 			}
 		}
 
-		void WriteAnimationKey( XmlElement _animationKey, AnimationKey key )
+		void WriteAnimationKey( XmlElement _animationKeys, AnimationKey key )
 		{
-			var _key = Helper.AppendChild( _animationKey, "Key" );
+			var _key = Helper.AppendChild( _animationKeys, "Key" );
 
 			Helper.Write( _key, "Time", key.Time );
 			Helper.Write( _key, "Position", key.Pose.Position );
