@@ -483,7 +483,7 @@ namespace RALRORIO
 				Helper.Write( _vertex, "Position", vertices[i].Position );
 				// Only Bone0 and Bone1 are written, with the other two indices set to 0. The
 				// weight is written as (w,0,0,0), so ReadVertices gets w back, or 1.0 when w is 0.
-				Helper.Write( _vertex, "BoneIndex", (int)vertices[i].Bone0, (int)vertices[i].Bone1, 0, 0 );
+				Helper.Write( _vertex, "BoneIndex", vertices[i].Bone0, vertices[i].Bone1, 0, 0 );
 				Helper.Write( _vertex, "BoneWeight", new Vector4( vertices[i].BoneWeight, 0, 0, 0 ) );
 			}
 		}

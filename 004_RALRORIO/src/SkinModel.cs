@@ -148,7 +148,6 @@ namespace RALRORIO
         public void Draw(SkinEffect effect)
         { 
             var graphicsDevice = this.graphicsDevice;
-            var renderState = graphicsDevice.RenderState;
 
             if (bones != null)
                 effect.BonesAsDualQuaternion = bones.SkinTransformsAsDualQuaternion;
