@@ -209,9 +209,9 @@ namespace RALRORIO
 
 			// GetElementsByTagName searches all descendants, not only direct children, so every
 			// Keys element anywhere under the animation becomes a track.
-			foreach ( XmlElement _key in _animation.GetElementsByTagName( "Keys" ) )
+			foreach ( XmlElement _keys in _animation.GetElementsByTagName( "Keys" ) )
 			{
-				keys.Add( ReadKeys( _key ) );
+				keys.Add( ReadKeys( _keys ) );
 			}
 
 			return keys;

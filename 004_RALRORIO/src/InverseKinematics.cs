@@ -7,12 +7,12 @@ namespace RALRORIO
     {
         static void ComputeRotation(ref Vector3 goal, ref Vector3 endPoint, ref Vector3 jointPoint, out Quaternion result)
         {
-            Vector3 goalToRotation;
-            Vector3.Subtract(ref goal, ref jointPoint, out goalToRotation);
+            Vector3 goalToJointPoint;
+            Vector3.Subtract(ref goal, ref jointPoint, out goalToJointPoint);
             Vector3 endToJointPoint;
             Vector3.Subtract(ref endPoint, ref jointPoint, out endToJointPoint);
 
-            result = QuaternionHelper.CreateFromDirectionToDirection(endToJointPoint, goalToRotation);
+            result = QuaternionHelper.CreateFromDirectionToDirection(endToJointPoint, goalToJointPoint);
         }
 
         public void Apply(int maximumIterations, Vector3 goal, Bone end)

@@ -69,9 +69,9 @@ namespace RALRORIO
             v.Y *= this.size.Y == 0 ? 0 : 1 / this.size.Y;
             v.Z *= this.size.Z == 0 ? 0 : 1 / this.size.Z;
 
-            float length = v.LengthSquared();
+            float lengthSquared = v.LengthSquared();
 
-            if (length > 1)
+            if (lengthSquared > 1)
                 v.Normalize();
 
             v.X *= this.size.X;
