@@ -1,5 +1,5 @@
 /*
- * Draws wireframe boxes for frustums with BasicEffect lines. Bebin loads the camera matrices and
+ * Draws wireframe boxes for frustums with BasicEffect lines. Begin loads the camera matrices and
  * opens the first effect pass, each Draw maps the unit cube onto one frustum's box, and End closes
  * the pass, so Draw calls belong between those two.
  */
@@ -20,7 +20,7 @@ namespace RALRORIO.Dragoon
         private readonly GraphicsDevice graphicsDevice;
         private readonly VertexDeclaration declaration;
         private readonly BasicEffect effect;
-        private readonly Camera Camera;
+        private readonly Camera camera;
 
         private readonly Vector3[] vertices = new Vector3[]{
             new Vector3(-1,-1,-1),
@@ -78,18 +78,18 @@ namespace RALRORIO.Dragoon
             // A single Vector3 position at offset 0 matches the layout of the vertices array.
             declaration = new VertexDeclaration(graphicsDevice, new[] { new VertexElement(0, 0, VertexElementFormat.Vector3, VertexElementMethod.Default, VertexElementUsage.Position, 0) });
             effect = new BasicEffect(graphicsDevice, null);
-            this.Camera = camera;
+            this.camera = camera;
         }
 
         /// <summary>
         /// View and projection are set once for the batch, and the colour is set per frustum
         /// through EmissiveColor while DiffuseColor is zeroed.
         /// </summary>
-        public void Bebin()
+        public void Begin()
         {
             effect.World = Matrix.Identity;
-            effect.View = Camera.View;
-            effect.Projection = Camera.Projection;
+            effect.View = camera.View;
+            effect.Projection = camera.Projection;
             effect.DiffuseColor = Vector3.Zero;
 
             effect.Begin();

@@ -1,5 +1,5 @@
 /*
- * Draws the frustums of both fighters' bodies inside one Bebin/End batch, colouring each by its
+ * Draws the frustums of both fighters' bodies inside one Begin/End batch, colouring each by its
  * state. A body whose state index is 0 is not drawn.
  */
 using System;
@@ -27,14 +27,14 @@ namespace RALRORIO.Dragoon
 
         public void Draw()
         {
-            drawer.Bebin();
+            drawer.Begin();
             Draw(collider.Left);
             Draw(collider.Right);
             drawer.End();
         }
 
         /// <summary>
-        /// Must run between the drawer's Bebin and End, because it draws with the pass those open.
+        /// Must run between the drawer's Begin and End, because it draws with the pass those open.
         /// </summary>
         public void Draw(Actor actor)
         {
