@@ -71,9 +71,9 @@ namespace RALRORIO.Dragoon
         /// <summary>
         /// Returns null for a part the model did not have, so callers must check.
         /// </summary>
-        public Bone this[BodyPart BodyPart]
+        public Bone this[BodyPart bodyPart]
         {
-            get { return bones[(int)BodyPart]; }
+            get { return bones[(int)bodyPart]; }
         }
 
         /// <summary>

@@ -28,11 +28,11 @@ namespace RALRORIO.Dragoon
         /// horizontal advance, so neighbouring cells overlap when drawn.
         /// </summary>
         int width, height, lineHeight, spacing;
-        public CustomSpriteFont(Texture2D Texture)
+        public CustomSpriteFont(Texture2D texture)
         {
-            this.GraphicsDevice = Texture.GraphicsDevice;
+            this.GraphicsDevice = texture.GraphicsDevice;
             spriteBatch = new SpriteBatch(this.GraphicsDevice);
-            texture = Texture;
+            this.texture = texture;
             rectangles = new Rectangle[horizontalGrid * verticalGrid];
             // Integer arithmetic gives -32, a fixed value not taken from the texture, so the
             // overlap is half a cell only when cells are 64 pixels wide.

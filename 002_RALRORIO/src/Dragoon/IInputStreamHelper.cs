@@ -53,23 +53,23 @@ namespace RALRORIO.Dragoon {
 			return false;
 		}
 
-		public static Boolean Test(this IInputStream record, SerialInputKey[] Keys, Boolean flip) {
+		public static Boolean Test(this IInputStream record, SerialInputKey[] keys, Boolean flip) {
 			var time = 0;
-			var index = Keys.Length;
+			var index = keys.Length;
 			while (index-- > 0) {
-				if (!Search(record, ref time, ref Keys[index], flip)) return false;
+				if (!Search(record, ref time, ref keys[index], flip)) return false;
 			}
 			return true;
 		}
 
-		public static InputButtons ApplyFlip(this InputButtons Buttons, Boolean flip) {
+		public static InputButtons ApplyFlip(this InputButtons buttons, Boolean flip) {
 			if (flip) {
-				var bits = Buttons & ~(InputButtons.Left | InputButtons.Right);
-				if ((Buttons & InputButtons.Left) != 0) bits |= InputButtons.Right;
-				if ((Buttons & InputButtons.Right) != 0) bits |= InputButtons.Left;
+				var bits = buttons & ~(InputButtons.Left | InputButtons.Right);
+				if ((buttons & InputButtons.Left) != 0) bits |= InputButtons.Right;
+				if ((buttons & InputButtons.Right) != 0) bits |= InputButtons.Left;
 				return bits;
 			} else {
-				return Buttons;
+				return buttons;
 			}
 		}
 	}

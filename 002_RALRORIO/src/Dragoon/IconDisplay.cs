@@ -39,9 +39,9 @@ namespace RALRORIO.Dragoon
             this.spriteBatch.Begin();
         }
 
-        public void Draw(IconKind Kind, Vector2 Position, Vector2 Scale, Color Color)
+        public void Draw(IconKind kind, Vector2 position, Vector2 scale, Color color)
         {
-            this.spriteBatch.Draw(this.texture, Position, this.rectangles[(int)Kind], Color, 0, Vector2.Zero, Scale, SpriteEffects.None, 0);
+            this.spriteBatch.Draw(this.texture, position, this.rectangles[(int)kind], color, 0, Vector2.Zero, scale, SpriteEffects.None, 0);
         }
 
         public void End()

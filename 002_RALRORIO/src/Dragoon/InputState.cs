@@ -18,10 +18,10 @@ namespace RALRORIO.Dragoon
 			current = previous = InputButtons.Neutral;
 		}
 
-		public void Update(InputButtons Value)
+		public void Update(InputButtons value)
 		{
 			previous = current;
-			current = Value;
+			current = value;
 		}
 	}
 }

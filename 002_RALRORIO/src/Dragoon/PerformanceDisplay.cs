@@ -57,8 +57,8 @@ namespace RALRORIO.Dragoon {
         public Property<bool> PerformanceInfoVisible;
         public bool BarVisible;
 
-        public PerformanceDisplay(Game game, Property<bool> PerformanceInfoVisible) : base(game) {
-            this.PerformanceInfoVisible = PerformanceInfoVisible;
+        public PerformanceDisplay(Game game, Property<bool> performanceInfoVisible) : base(game) {
+            this.PerformanceInfoVisible = performanceInfoVisible;
         }
 
         public void Start() {

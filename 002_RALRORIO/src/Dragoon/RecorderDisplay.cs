@@ -30,10 +30,10 @@ namespace RALRORIO.Dragoon
             }
         }
 
-        public RecorderDisplay(IconDisplay IconDisplay)
-            : base(IconDisplay.Game)
+        public RecorderDisplay(IconDisplay iconDisplay)
+            : base(iconDisplay.Game)
         {
-            this.icon = IconDisplay;
+            this.icon = iconDisplay;
         }
 
         protected override void LoadContent()

@@ -28,20 +28,20 @@ namespace RALRORIO.Dragoon
 		readonly Settings settings;
 		readonly MusicPlayer music;
 
-		public Referee(Actor Left, Actor Right, ElapseTimeCounter timer, Settings settings, Property<GameState> State, MusicPlayer music)
+		public Referee(Actor left, Actor right, ElapseTimeCounter timer, Settings settings, Property<GameState> state, MusicPlayer music)
 		{
-			this.Left = Left;
-			this.Right = Right;
+			this.Left = left;
+			this.Right = right;
 			this.Timer = timer;
 			this.settings = settings;
-			this.State = State;
+			this.State = state;
 			this.music = music;
 
 			this.Left.MotionControl.State.Falled += State_Falled;
 			this.Right.MotionControl.State.Falled += State_Falled;
 			timer.TimedOut += TimedOut;
-			Left.Clear();
-			Right.Clear();
+			left.Clear();
+			right.Clear();
 			Initialize();
 		}
 

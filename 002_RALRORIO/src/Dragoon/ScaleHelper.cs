@@ -12,9 +12,9 @@ namespace RALRORIO.Dragoon
     {
         public const int Width = 1280;
         public const int Height = 720;
-        public static Vector2 Scale(DrawableGameComponent Component)
+        public static Vector2 Scale(DrawableGameComponent component)
         {
-            Viewport viewport = Component.GraphicsDevice.Viewport;
+            Viewport viewport = component.GraphicsDevice.Viewport;
             Vector2 pos = new Vector2((float)viewport.Width / Width, (float)viewport.Height / Height);
             return pos;
         }

@@ -42,26 +42,26 @@ namespace RALRORIO.Dragoon
         /// <summary>
         /// 指定した効果音を再生する
         /// </summary>
-        /// <param name="Kind">効果音</param>
+        /// <param name="kind">効果音</param>
         /// <returns></returns>
-        public Cue Play(SoundKind Kind)
+        public Cue Play(SoundKind kind)
         {
-            if (Kind == SoundKind.None)
+            if (kind == SoundKind.None)
             {
                 return null;
             }
             else
             {
-                var name = EnumStrings<SoundKind>.Instance[(Int32)Kind];
+                var name = EnumStrings<SoundKind>.Instance[(Int32)kind];
                 var cue = this.soundBank.GetCue(name);
                 cue.Play();
                 return cue;
             }
         }
 
-        public Cue PlayMusic(SoundKind Kind)
+        public Cue PlayMusic(SoundKind kind)
         {
-            if (Kind == SoundKind.None)
+            if (kind == SoundKind.None)
             {
                 if (this.musicCue != null)
                     this.musicCue.Stop(AudioStopOptions.AsAuthored);
@@ -69,7 +69,7 @@ namespace RALRORIO.Dragoon
             }
             else
             {
-                var name = EnumStrings<SoundKind>.Instance[(Int32)Kind];
+                var name = EnumStrings<SoundKind>.Instance[(Int32)kind];
                 var cue = this.soundBank.GetCue(name);
 
                 if (this.musicCue != null)

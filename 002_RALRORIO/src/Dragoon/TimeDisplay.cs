@@ -18,7 +18,7 @@ namespace RALRORIO.Dragoon
         SpriteBatch spriteBatch;
         SpriteFont font;
         CustomSpriteFont brushFont;
-        public TimeDisplay(Game game, ElapseTimeCounter Timer) : base(game) { this.Timer = Timer; }
+        public TimeDisplay(Game game, ElapseTimeCounter timer) : base(game) { this.Timer = timer; }
         protected override void LoadContent()
         {
             this.spriteBatch = new SpriteBatch(this.GraphicsDevice);
