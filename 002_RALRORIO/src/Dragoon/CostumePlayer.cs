@@ -10,16 +10,16 @@ namespace RALRORIO.Dragoon
 {
     class CostumePlayer
     {
-        private Animator Animator;
+        private Animator animator;
         private SkinEffect effect;
         private List<Costume> items = new List<Costume>();
         public int Current;
         public CostumePlayer(ContentManager content, Animator animator)
         {
-            this.Animator = animator;
+            this.animator = animator;
             this.items.Add(new Costume(content) { Skin = "../XMContent/Skin0" });
             this.items.Add(new Costume(content) { Skin = "../XMContent/Skin1" });
-            this.effect = CostumePlayer.Find(this.Animator, "Skin");
+            this.effect = CostumePlayer.Find(this.animator, "Skin");
         }
 
         public void Apply()

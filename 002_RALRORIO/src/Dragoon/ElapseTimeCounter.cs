@@ -6,17 +6,17 @@ namespace RALRORIO.Dragoon
 {
 	class ElapseTimeCounter
 	{
-		public int frames;
+		public int Frames;
 		public event EventHandler TimedOut;
 		public Property<GameState> State;
 		public bool IsPlaying;
 
 		public void Update()
 		{
-			if (IsPlaying && frames > 0 && State.Value == GameState.Play)
+			if (IsPlaying && Frames > 0 && State.Value == GameState.Play)
 			{
-				frames--;
-				if (frames == 0 && TimedOut != null)
+				Frames--;
+				if (Frames == 0 && TimedOut != null)
 					TimedOut(this, EventArgs.Empty);
 			}
 		}

@@ -13,7 +13,7 @@ namespace RALRORIO.Dragoon
         /// <summary>
         /// Preallocated for 0X10000 entries so long recordings avoid regrowth.
         /// </summary>
-        readonly List<InputButtons> Stream = new List<InputButtons>(0X10000);
+        readonly List<InputButtons> stream = new List<InputButtons>(0X10000);
         readonly Replayer replayer = new Replayer();
         readonly Recorder recorder = new Recorder();
 
@@ -22,7 +22,7 @@ namespace RALRORIO.Dragoon
         /// <summary>
         /// True once replay has consumed every recorded entry.
         /// </summary>
-        public bool Finished { get { return Mode == InputMode.Replay && replayer.Frame >= Stream.Count; } }
+        public bool Finished { get { return Mode == InputMode.Replay && replayer.Frame >= stream.Count; } }
 
         InputMode mode;
         readonly IInputStream[] items;
@@ -38,8 +38,8 @@ namespace RALRORIO.Dragoon
                 recorder,
                 replayer,
             };
-            replayer.Stream = Stream;
-            recorder.Stream = Stream;
+            replayer.Stream = stream;
+            recorder.Stream = stream;
             Mode = InputMode.Record;
         }
         /// <summary>

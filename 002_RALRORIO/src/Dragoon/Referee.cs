@@ -18,9 +18,9 @@ namespace RALRORIO.Dragoon
 		public readonly StringBuilder Message = new StringBuilder();
 		readonly StringBuilder text = new StringBuilder();
 
-		int RestFrames;
+		int restFrames;
 
-		readonly ElapseTimeCounter Timer;
+		readonly ElapseTimeCounter timer;
 
 		public Actor Left;
 		public Actor Right;
@@ -32,7 +32,7 @@ namespace RALRORIO.Dragoon
 		{
 			this.Left = left;
 			this.Right = right;
-			this.Timer = timer;
+			this.timer = timer;
 			this.settings = settings;
 			this.State = state;
 			this.music = music;
@@ -60,12 +60,12 @@ namespace RALRORIO.Dragoon
 			result = (BoutResult)(Math.Sign(Right.MotionControl.State.Life - Left.MotionControl.State.Life) + 2);
 			Left.MotionControl.BoutState = (RelativeBoutState)result;
 			Right.MotionControl.BoutState = flipStates[(int)result];
-			RestFrames = 240;
+			restFrames = 240;
 			Step = BoutStep.Result;
 			music.Play(MusicKind.Result, true);
 			Left.MotionControl.Playable = false;
 			Right.MotionControl.Playable = false;
-			Timer.IsPlaying = false;
+			timer.IsPlaying = false;
 			CountWin(Left);
 			CountWin(Right);
 		}
@@ -106,8 +106,8 @@ namespace RALRORIO.Dragoon
 			Message.AppendCustom(Round, 1, ' ');
 			result = BoutResult.Undecided;
 			Step = BoutStep.Ready;
-			RestFrames = 180;
-			Timer.frames = settings.FramesPerRound.Value;
+			restFrames = 180;
+			timer.Frames = settings.FramesPerRound.Value;
 			Left.Clear();
 			Right.Clear();
 		}
@@ -125,37 +125,37 @@ namespace RALRORIO.Dragoon
 			switch (Step)
 			{
 				case BoutStep.Ready:
-					if (RestFrames > 0)
-						RestFrames--;
+					if (restFrames > 0)
+						restFrames--;
 					else
 					{
 						Step = BoutStep.Play;
 						Helper.Format(Message, "Fight!");
-						RestFrames = 60;
+						restFrames = 60;
 						Left.MotionControl.Playable = true;
 						Right.MotionControl.Playable = true;
-						Timer.IsPlaying = true;
+						timer.IsPlaying = true;
 						music.Play(MusicKind.Task1);
 					}
 					break;
 				case BoutStep.Play:
-					if (RestFrames > 0)
-						RestFrames--;
+					if (restFrames > 0)
+						restFrames--;
 					else
 						Helper.Clear(Message);
 					break;
 				case BoutStep.Result:
-					if (RestFrames > 0)
-						RestFrames--;
+					if (restFrames > 0)
+						restFrames--;
 					else
 					{
-						RestFrames = 240;
+						restFrames = 240;
 						Step = (BoutStep)(Step + 1);
 					}
 					break;
 				case BoutStep.CloseResult:
-					if (RestFrames > 0)
-						RestFrames--;
+					if (restFrames > 0)
+						restFrames--;
 					else
 					{
 						Round++;

@@ -12,7 +12,7 @@ namespace RALRORIO.Dragoon
 {
     internal class Splatter : DrawableGameComponent
     {
-        readonly private Item[] Items = new Item[2048];
+        readonly private Item[] items = new Item[2048];
         readonly private Stroke stroke = new Stroke();
         private SpriteBatch spriteBatch;
         private Texture2D texture;
@@ -20,8 +20,8 @@ namespace RALRORIO.Dragoon
         private RenderTarget2D target;
         private EffectParameter viewportSizeParameter;
         private Random r = new Random();
-        private int Count = 0;
-        private int Step = 0;
+        private int count = 0;
+        private int step = 0;
         public Splatter(Game game) : base(game) { }
 
         protected override void LoadContent()
@@ -75,13 +75,13 @@ namespace RALRORIO.Dragoon
         public void Clear()
         {
             this.Visible = false;
-            this.Count = 0;
+            this.count = 0;
         }
 
         public void Start()
         {
             this.Visible = true;
-            this.Count = 0;
+            this.count = 0;
         }
 
         public override void Update(GameTime gameTime)
@@ -89,19 +89,19 @@ namespace RALRORIO.Dragoon
             RenderTarget2D preTarget = (RenderTarget2D)this.GraphicsDevice.GetRenderTarget(0);
             this.GraphicsDevice.SetRenderTarget(0, this.target);
             this.spriteBatch.Begin(SpriteBlendMode.Additive);
-            if (this.Count == 0) {
+            if (this.count == 0) {
                 this.GraphicsDevice.Clear(Color.TransparentBlack);
             }
             this.GraphicsDevice.RenderState.SourceBlend = Blend.SourceAlpha;
             this.GraphicsDevice.RenderState.DestinationBlend =  Blend.One;
             for (int i = 0; i < 2; ++i) {
-                if (++this.Count >= 1024) this.Count = 0;
-                if (++this.Step >= 20) {
-                    this.Step = 0;
+                if (++this.count >= 1024) this.count = 0;
+                if (++this.step >= 20) {
+                    this.step = 0;
                     this.stroke.NextAtRandom(this.r, this.GraphicsDevice.Viewport);
                 }
-                this.Items[this.Count].Position = this.stroke[this.Step * (1.0f / 20)];
-                this.Splat(this.Items[this.Count]);
+                this.items[this.count].Position = this.stroke[this.step * (1.0f / 20)];
+                this.Splat(this.items[this.count]);
             }
             this.spriteBatch.End();
             this.GraphicsDevice.SetRenderTarget(0, preTarget);

@@ -12,13 +12,13 @@ namespace RALRORIO.Dragoon
 {
     class TimeDisplay : DrawableGameComponent
     {
-        readonly private ElapseTimeCounter Timer;
+        readonly private ElapseTimeCounter timer;
         readonly StringBuilder text = new StringBuilder();
         readonly StringBuilder text2 = new StringBuilder();
         SpriteBatch spriteBatch;
         SpriteFont font;
         CustomSpriteFont brushFont;
-        public TimeDisplay(Game game, ElapseTimeCounter timer) : base(game) { this.Timer = timer; }
+        public TimeDisplay(Game game, ElapseTimeCounter timer) : base(game) { this.timer = timer; }
         protected override void LoadContent()
         {
             this.spriteBatch = new SpriteBatch(this.GraphicsDevice);
@@ -29,7 +29,7 @@ namespace RALRORIO.Dragoon
 
         public override void Update(GameTime gameTime)
         {
-            this.Timer.Update();
+            this.timer.Update();
             base.Update(gameTime);
         }
 
@@ -39,10 +39,10 @@ namespace RALRORIO.Dragoon
             float scaleFactor = this.GraphicsDevice.Viewport.Width / (float)1280;
             Vector2 position = new Vector2(this.GraphicsDevice.Viewport.Width * (1f / 2), 64 * scaleFactor);
             Helper.Clear(this.text);
-            RALRORIO.Framework.Helper.AppendCustom(this.text, this.Timer.frames / 60, 2, '0');
+            RALRORIO.Framework.Helper.AppendCustom(this.text, this.timer.Frames / 60, 2, '0');
             Helper.Clear(this.text2);
             this.text2.Append('\'');
-            RALRORIO.Framework.Helper.AppendCustom(this.text2, this.Timer.frames  % 60, 2, '0');
+            RALRORIO.Framework.Helper.AppendCustom(this.text2, this.timer.Frames  % 60, 2, '0');
             float length2 = this.brushFont.MeasureString(this.text, scale2 * scaleFactor).X * 0.5f;
             float length = this.brushFont.MeasureString(this.text2, scale1 * scaleFactor).X * 0.5f;
             position.X -= length2 + length + 12 * scaleFactor;
