@@ -32,20 +32,20 @@ namespace RALRORIO.Dragoon
                 oldHit[i] = hit[i];
                 Matrix   world = it.Animator.World;
                 Vector3 velocity = it.MotionControl.Velocity;
-                const float stormthreshold = 8;
+                const float impactThreshold = 8;
                 if (world.M43 < bounds.Min.Z) {
                     world.M43 = bounds.Min.Z;
-                    hit[i] = velocity.Z < -stormthreshold;
+                    hit[i] = velocity.Z < -impactThreshold;
                     velocity.Z = Math.Max(0, velocity.Z);
                 }
                 if (world.M43 > bounds.Max.Z) {
                     world.M43 = bounds.Max.Z;
-                    hit[i] = velocity.Z > +stormthreshold;
+                    hit[i] = velocity.Z > +impactThreshold;
                     velocity.Z = Math.Min(0, velocity.Z);
                 }
                 if (world.M42 < bounds.Min.Y) {
                     world.M42 = bounds.Min.Y;
-                    if (velocity.Y < -stormthreshold)
+                    if (velocity.Y < -impactThreshold)
                         it.PerformLand();
                     velocity.Y = Math.Max(0, velocity.Y);
                     it.MotionControl.Landed = true;

@@ -39,25 +39,25 @@ namespace RALRORIO.Dragoon
             leftDamage = 0;
             rightDamage = 0;
 
-            var liftHits = 0;
+            var leftHits = 0;
             var rightHits = 0;
 
-            var LeftBodies = Left.Animator.Bodies;
+            var leftBodies = Left.Animator.Bodies;
             var rightBodies = Right.Animator.Bodies;
 
             for (int i = 0; i < 36; i++)
             {
-                var l = LeftBodies[i];
+                var l = leftBodies[i];
                 for (int j = 0; j < 36; j++)
                 {
                     var r = rightBodies[j];
                     leftDamage = MathHelper.Max(leftDamage, Collide(l, r, ref rightPosition, ref rightHits));
-                    rightDamage = MathHelper.Max(rightDamage, Collide(r, l, ref leftPosition, ref liftHits));
+                    rightDamage = MathHelper.Max(rightDamage, Collide(r, l, ref leftPosition, ref leftHits));
                 }
             }
             // Dividing the summed midpoints by the hit count gives their mean; with no hits the
             // position stays zero.
-            if (liftHits > 0) leftPosition = leftPosition / liftHits;
+            if (leftHits > 0) leftPosition = leftPosition / leftHits;
             if (rightHits > 0) rightPosition = rightPosition / rightHits;
 
         }

@@ -13,8 +13,8 @@ namespace RALRORIO.Dragoon
     class TimeDisplay : DrawableGameComponent
     {
         readonly private ElapseTimeCounter timer;
-        readonly StringBuilder text = new StringBuilder();
-        readonly StringBuilder text2 = new StringBuilder();
+        readonly StringBuilder secondsText = new StringBuilder();
+        readonly StringBuilder framesText = new StringBuilder();
         SpriteBatch spriteBatch;
         SpriteFont font;
         CustomSpriteFont brushFont;
@@ -34,21 +34,21 @@ namespace RALRORIO.Dragoon
         }
 
         public override void Draw(GameTime gameTime) {
-            float scale2 = 1.0f;
-            float scale1 = 0.5f;
+            float secondsScale = 1.0f;
+            float framesScale = 0.5f;
             float scaleFactor = this.GraphicsDevice.Viewport.Width / (float)1280;
             Vector2 position = new Vector2(this.GraphicsDevice.Viewport.Width * (1f / 2), 64 * scaleFactor);
-            Helper.Clear(this.text);
-            RALRORIO.Framework.Helper.AppendCustom(this.text, this.timer.Frames / 60, 2, '0');
-            Helper.Clear(this.text2);
-            this.text2.Append('\'');
-            RALRORIO.Framework.Helper.AppendCustom(this.text2, this.timer.Frames  % 60, 2, '0');
-            float length2 = this.brushFont.MeasureString(this.text, scale2 * scaleFactor).X * 0.5f;
-            float length = this.brushFont.MeasureString(this.text2, scale1 * scaleFactor).X * 0.5f;
-            position.X -= length2 + length + 12 * scaleFactor;
-            this.brushFont.DrawString(this.text, position, Color.White, scale2 * scaleFactor);
-            position.X += length2 * 2;
-            this.brushFont.DrawString(this.text2, position, Color.White, scale1 * scaleFactor);
+            Helper.Clear(this.secondsText);
+            RALRORIO.Framework.Helper.AppendCustom(this.secondsText, this.timer.Frames / 60, 2, '0');
+            Helper.Clear(this.framesText);
+            this.framesText.Append('\'');
+            RALRORIO.Framework.Helper.AppendCustom(this.framesText, this.timer.Frames  % 60, 2, '0');
+            float secondsHalfWidth = this.brushFont.MeasureString(this.secondsText, secondsScale * scaleFactor).X * 0.5f;
+            float framesHalfWidth = this.brushFont.MeasureString(this.framesText, framesScale * scaleFactor).X * 0.5f;
+            position.X -= secondsHalfWidth + framesHalfWidth + 12 * scaleFactor;
+            this.brushFont.DrawString(this.secondsText, position, Color.White, secondsScale * scaleFactor);
+            position.X += secondsHalfWidth * 2;
+            this.brushFont.DrawString(this.framesText, position, Color.White, framesScale * scaleFactor);
             base.Draw(gameTime);
         }
     }
