@@ -10,7 +10,7 @@ namespace RALRORIO.Dragoon
 {
     class BodyParts
     {
-        readonly Bone[] bones = new Bone[36];
+        readonly Bone[] bones = new Bone[(int)BodyPart.Maximum];
         /// <summary>
         /// Order matters: slot i of bones is found from name i here and read back through BodyPart
         /// value i.

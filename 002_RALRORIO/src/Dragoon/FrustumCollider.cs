@@ -45,10 +45,10 @@ namespace RALRORIO.Dragoon
             var leftBodies = Left.Animator.Bodies;
             var rightBodies = Right.Animator.Bodies;
 
-            for (int i = 0; i < 36; i++)
+            for (int i = 0; i < (int)BodyPart.Maximum; i++)
             {
                 var l = leftBodies[i];
-                for (int j = 0; j < 36; j++)
+                for (int j = 0; j < (int)BodyPart.Maximum; j++)
                 {
                     var r = rightBodies[j];
                     leftDamage = MathHelper.Max(leftDamage, Collide(l, r, ref rightPosition, ref rightHits));
@@ -66,7 +66,7 @@ namespace RALRORIO.Dragoon
         {
             var animator = actor.Animator;
             var bodies = animator.Bodies;
-            for (int i = 0; i < 36; i++)
+            for (int i = 0; i < (int)BodyPart.Maximum; i++)
             {
                 var bone = animator.BodyParts[(BodyPart)i];
                 var body = bodies[i];
