@@ -129,7 +129,7 @@ namespace RALRORIO.Dragoon
                 // preset.
                 switch (random.Next(12))
                 {
-                    case 0X0000:
+                    case 0:
                         // Up to 2 outer passes of up to 7 inner passes, each queuing a random mask
                         // from the low ten bits.
                         for (int i = random.Next(3); (--i) >= 0; )
@@ -141,16 +141,16 @@ namespace RALRORIO.Dragoon
                                 queue.Enqueue(input);
                             }
                         break;
-                    case 0X0001:
+                    case 1:
                         Add(InputButtons.Left, random.Next(32));
                         break;
-                    case 0X0002:
+                    case 2:
                         Add(InputButtons.Right, random.Next(32));
                         break;
-                    case 0X0003:
+                    case 3:
                         Add(InputButtons.Guard, random.Next(16));
                         break;
-                    case 0X0004:
+                    case 4:
                         Add(InputButtons.Down|InputButtons.Guard, random.Next(16));
                         break;
                     default:

@@ -25,7 +25,7 @@ namespace RALRORIO.Dragoon
         /// Number of updates to wait, 60 here, before the shown value starts moving toward a
         /// changed Life.
         /// </summary>
-        public int Delay = 0X3C;
+        public int Delay = 60;
         int wait;
         public ActorState State
         {
