@@ -70,7 +70,7 @@ namespace RALRORIO.Dragoon
                 this.text.Append('\u0010');
                 Vector2 iconScale = new Vector2(2.0f * scaleFactor, 2.0f * scaleFactor);
                 Vector2 spacing = Flip ? new Vector2(-12 * iconScale.X, 0) : new Vector2(12 * iconScale.X, 0);
-                for (int i = 0, I = (int)Math.Min(this.Target.MotionControl.State.RoundWin, 8); i < I; ++i) {
+                for (int i = 0, I = Math.Min(this.Target.MotionControl.State.RoundWin, 8); i < I; ++i) {
                     Vector2 distance = new Vector2(i * spacing.X, i * spacing.Y);
                     Vector2 at = new Vector2(this.GraphicsDevice.Viewport.Width * (Flip ? 17f / 20 : 3f / 20) + distance.X, this.GraphicsDevice.Viewport.Height - 40 * iconScale.Y);
                     this.font.DrawString(this.text, at, Color.White, iconScale, (i & 1) != 0 ? RotationOffset - this.rotation : this.rotation, new Vector2(32 * 2, 32 * 2));

@@ -135,7 +135,7 @@ namespace RALRORIO.Dragoon
                         for (int i = random.Next(3); (--i) >= 0; )
                             for (int j = random.Next(8); (--j) >= 0; )
                             {
-                                input = (InputButtons)(uint)random.Next(1024);
+                                input = (InputButtons)random.Next(1024);
                                 if (crouch)
                                     input|= InputButtons.Down;
                                 queue.Enqueue(input);

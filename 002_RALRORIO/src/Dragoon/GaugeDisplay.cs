@@ -83,7 +83,7 @@ namespace RALRORIO.Dragoon
                 // Example: with current at 100 and Life at 90, goal is -0.5. After Delay updates
                 // of waiting, 20 more updates bring current to 90; then goal is 0 and wait is
                 // rearmed.
-                var goal = (decimal)System.Math.Sign((decimal)State.Life - current) * 0.5m;
+                var goal = System.Math.Sign((decimal)State.Life - current) * 0.5m;
                 if (goal != 0)
                 {
                     if (wait > 0)

@@ -152,7 +152,7 @@ namespace RALRORIO.Dragoon {
                     // The grey track spans the full width, which stands for one target frame, e.g.
                     // width 1216 and a 16.67 ms target turn an 8.33 ms frame into a bar of about
                     // 607 pixels, and longer frames run past the track.
-                    spriteBatch.Draw(texture, new Rectangle(32, GraphicsDevice.Viewport.Height - 32, (int)width, 6), TargetColor);
+                    spriteBatch.Draw(texture, new Rectangle(32, GraphicsDevice.Viewport.Height - 32, width, 6), TargetColor);
                     spriteBatch.Draw(texture, new Rectangle(32, GraphicsDevice.Viewport.Height - 32 + 1, (int)(this.span.TotalMilliseconds / span * width), 4), FrameColor);
                     // Drawn after the frame bar, so the red update bar sits on top where the two
                     // overlap.

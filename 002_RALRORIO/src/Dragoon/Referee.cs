@@ -150,7 +150,7 @@ namespace RALRORIO.Dragoon
 					else
 					{
 						restFrames = 240;
-						Step = (BoutStep)(Step + 1);
+						Step = Step + 1;
 					}
 					break;
 				case BoutStep.CloseResult:

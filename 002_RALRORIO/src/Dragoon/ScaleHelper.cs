@@ -15,14 +15,12 @@ namespace RALRORIO.Dragoon
         public static Vector2 Scale(DrawableGameComponent component)
         {
             Viewport viewport = component.GraphicsDevice.Viewport;
-            Vector2 pos = new Vector2((float)viewport.Width / Width, (float)viewport.Height / Height);
-            return pos;
+            return new Vector2((float)viewport.Width / Width, (float)viewport.Height / Height);
         }
         public static Vector2 Scale(GraphicsDevice graphicsDevice)
         {
             Viewport viewport = graphicsDevice.Viewport;
-            Vector2 pos = new Vector2((float)viewport.Width / Width, (float)viewport.Height / Height);
-            return pos;
+            return new Vector2((float)viewport.Width / Width, (float)viewport.Height / Height);
         }
     }
 }

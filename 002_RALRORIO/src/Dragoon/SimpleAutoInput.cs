@@ -23,7 +23,7 @@ namespace RALRORIO.Dragoon
             var input = InputButtons.None;
 
             if(random.Next(8) == 0)
-                input = (InputButtons)(uint)random.Next(1024);
+                input = (InputButtons)random.Next(1024);
 
             state.Update(input);
         }
